@@ -1,0 +1,412 @@
+using System.Collections.Generic;
+using UnityEngine;
+using SimpleJSON;
+using Lorvora.Animation;
+
+namespace TALLELOR
+{
+    namespace Scenes
+    {
+        namespace Part
+        {
+            public class Part : MonoBehaviour
+            {
+                public delegate void Event();
+                public delegate void EventStringArg(string argument);
+
+                public Event StateChanged;
+                public EventStringArg PartClicked;
+
+                [HideInInspector]
+                public Camera camera;
+                [HideInInspector]
+                public Zalrarix.Rotator3D rotator;
+
+                #region Variables
+                protected string strFunction = "Flow";
+
+                string strVersion = "version";
+                string strCameraData = "CameraData";
+                string strProductMatrix = "ProductMatrix";
+
+                public JSONNode partData { get; internal set; }
+
+                protected QuickClips xrayAnimation;
+                protected TransitionPart transitionModel;
+                protected ExplosionPart explosionPart;
+
+                ClickablePart lastClickedPart = null;
+                List<ClickablePart> clickableParts;
+
+                public int state { get; protected set; }
+                Vector3 endTransitionPos = Vector3.zero;
+
+                public bool bUpdatePosition = true;
+
+                public Dictionary<string, ClickablePart> clickablePartsByName { get; private set; }
+
+                JSONNode cameraData;
+
+                Zalrarix.TimeAnimation cameraTransition;
+
+                Transform modelTransform;
+                #endregion
+
+                protected virtual void Awake()
+                {
+                    camera = transform.Find("PartCam").GetComponent<Camera>();
+
+                    Transform rotatorTransform = transform.Find("Rotator");
+                    rotator = rotatorTransform.gameObject.AddComponent<Zalrarix.Rotator3D>();
+                    rotator.cam = camera;
+                    rotator.rotationTarget = Zalrarix.Rotator3D.RotationTarget.Object;
+                    rotator.bRotateAroundAxisX = false;
+
+                    modelTransform = rotatorTransform.Find("Model");
+
+                    if(modelTransform.Find("Transition") != null)
+                    {
+                        transitionModel = modelTransform.Find("Transition").gameObject.AddComponent<TransitionPart>();
+                        transitionModel.AnimationComplete += TransitionModelAnimationComplete;
+                    }
+
+                    if(modelTransform.Find("Xray") != null)
+                    {
+                        xrayAnimation = modelTransform.Find("Xray").GetComponent<QuickClips>();
+                        xrayAnimation.ForceAwake();
+                    }
+                }
+
+                public void SetRotatorPointerTarget(Zalrarix.UI.Button[] buttons)
+                {
+                    rotator.SetPointerTargets(buttons);
+                }
+
+                protected void PostAwake()
+                {
+                    clickablePartsByName = new Dictionary<string, ClickablePart>();
+                    clickableParts = new List<ClickablePart>();
+
+                    if (partData != null)
+                    {
+                        foreach (KeyValuePair<string, JSONNode> data in (JSONClass)partData)
+                        {
+                            JSONNode node = data.Value;
+
+                            if (data.Key == strVersion || data.Key == strCameraData || data.Key == strProductMatrix)
+                                continue;
+
+                            Transform t = FindObjectInTreeWithName(explosionPart.transform, data.Key);
+
+                            if (t != null)
+                            {
+                                ClickablePart part = t.gameObject.AddComponent<ClickablePart>();
+
+                                part.OnClick += OnClickBtnPart;
+
+                                part.Init(this, node);
+                                clickablePartsByName.Add(data.Key, part);
+                                clickableParts.Add(part);
+                            }
+                        }
+
+                        rotator.Init();
+
+                        cameraData = partData["CameraData"];
+
+                        state = 3;
+                        StateChangedInt();
+                        modelTransform.localPosition = endTransitionPos;
+                    }
+
+                    if (explosionPart != null)
+                    {
+                        explosionPart.AnimationComplete += TransitionModelAnimationComplete;
+                    }
+
+                    if (xrayAnimation != null)
+                    {
+                        xrayAnimation[strFunction].isPlaying = false;
+                        xrayAnimation[strFunction].weight = 1f;
+                        xrayAnimation.gameObject.SetActive(false);
+                    }
+                }
+
+                private void OnClickBtnPart(ClickablePart part)
+                {
+                    if (explosionPart.gameObject.activeSelf &&
+                            state == 1 &&
+                            transitionModel.timeAnimation.IsAnimating() == false &&
+                            explosionPart.timeAnimation.IsAnimating() == false)
+                    {
+                        if (lastClickedPart != null)
+                            lastClickedPart.SetSlected(false);
+
+                        lastClickedPart = part;
+                        lastClickedPart.SetSlected(true);
+
+                        if (PartClicked != null)
+                            PartClicked(part.gameObject.name);
+                    }
+                }
+
+                void OnDrawGizmos()
+                {
+                }
+
+                public virtual void SetInfoView()
+                {
+                    if (xrayAnimation == null || transitionModel == null)
+                        return;
+
+                    if (state == 3)
+                        return;
+
+                    if (explosionPart.gameObject.activeSelf && explosionPart.timeAnimation.GetDirection() == 1)
+                    {
+                        SetExplodeDirection(-1, false, 0.25f);
+                    }
+                    else if (xrayAnimation.gameObject.activeSelf)
+                    {
+                        transitionModel.SetDirection(1, false);
+                        xrayAnimation.Stop(strFunction);
+                    }
+                    else if (explosionPart.gameObject.activeSelf && transitionModel.timeAnimation.GetDirection() == 1)
+                    {
+                        transitionModel.SetDirection(-1, false);
+                    }
+
+                    state = 3;
+                    StateChangedInt();
+                }
+
+                public virtual void SetIdleView()
+                {
+                    if (xrayAnimation == null || transitionModel == null)
+                        return;
+
+                    if (state == 0)
+                        return;
+
+                    if (explosionPart.gameObject.activeSelf && explosionPart.timeAnimation.GetDirection() == 1)
+                    {
+                        SetExplodeDirection(-1, false, 0.25f);
+                    }
+                    else if (xrayAnimation.gameObject.activeSelf)
+                    {
+                        transitionModel.SetDirection(1, false);
+                        xrayAnimation.Stop(strFunction);
+                    }
+                    else if (explosionPart.gameObject.activeSelf && transitionModel.timeAnimation.GetDirection() == 1)
+                    {
+                        transitionModel.SetDirection(-1, false);
+                    }
+
+                    state = 0;
+                    StateChangedInt();
+                }
+
+                public virtual void SetPartView()
+                {
+                    if (xrayAnimation == null || transitionModel == null)
+                        return;
+
+                    if (state == 1)
+                        return;
+
+                    if (xrayAnimation.gameObject.activeSelf)
+                    {
+                        transitionModel.SetDirection(1, false);
+                        xrayAnimation.Stop(strFunction);
+                    }
+                    else if (explosionPart.gameObject.activeSelf && transitionModel.timeAnimation.GetDirection() == 1)
+                    {
+                        transitionModel.SetDirection(-1, false);
+                    }
+                    else if(explosionPart.gameObject.activeSelf && !transitionModel.timeAnimation.IsAnimating())
+                    {
+                        SetExplodeDirection(1, false, 1f);
+                    }
+
+                    state = 1;
+                    StateChangedInt();
+                }
+
+                public virtual void SetFlowView()
+                {
+                    if (xrayAnimation == null || transitionModel == null)
+                        return;
+
+                    if (state == 2)
+                        return;
+
+                    if(explosionPart.gameObject.activeSelf && explosionPart.timeAnimation.GetDirection() == 1)
+                    {
+                        SetExplodeDirection(-1, false, 0.25f);
+                    }
+                    else if(explosionPart.gameObject.activeSelf && explosionPart.timeAnimation.IsAnimating() == false)
+                    {
+                        transitionModel.SetDirection(1, false);
+                        xrayAnimation.Stop(strFunction);
+                    }
+
+                    state = 2;
+                    StateChangedInt();
+                }
+
+                protected void FigureAnimationState()
+                {
+                    if (xrayAnimation == null || transitionModel == null)
+                        return;
+
+                    if (state == 0 || state == 3)
+                    {
+                        if (transitionModel.timeAnimation.GetDirection() == 1)
+                        {
+                            explosionPart.gameObject.SetActive(true);
+                            xrayAnimation.gameObject.SetActive(false);
+                            xrayAnimation[strFunction].normalizedTime = 0f;
+
+                            transitionModel.SetDirection(-1, false);
+                        }
+                    }
+
+                    if (state == 1)
+                    {
+                        if (transitionModel.timeAnimation.GetDirection() == 1)
+                        {
+                            explosionPart.gameObject.SetActive(true);
+                            xrayAnimation.gameObject.SetActive(false);
+                            xrayAnimation[strFunction].normalizedTime = 0f;
+                            transitionModel.SetDirection(-1, false);
+                        }
+                        else if (explosionPart.gameObject.activeSelf && explosionPart.timeAnimation.IsAnimating() == false)
+                        {
+                            SetExplodeDirection(1, false, 1f);
+                        }
+                    }
+
+                    if (state == 2)
+                    {
+                        if (transitionModel.timeAnimation.GetDirection() == 1)
+                        {
+                            explosionPart.gameObject.SetActive(false);
+                            xrayAnimation.gameObject.SetActive(true);
+                            xrayAnimation[strFunction].normalizedTime = 0f;
+                            transitionModel.SetDirection(-1, false);
+                        }
+                        else if (transitionModel.timeAnimation.GetDirection() == -1 && xrayAnimation.gameObject.activeSelf == false)
+                        {
+                            transitionModel.SetDirection(1, false);
+                        }
+                        else if (transitionModel.timeAnimation.GetDirection() == -1 && xrayAnimation.gameObject.activeSelf == true)
+                        {
+                            transitionModel.gameObject.SetActive(true);
+                            xrayAnimation.Play(strFunction);
+                        }
+                    }
+
+                    StateChangedInt();
+                }
+
+                private void SetExplodeDirection(int direction, bool bInstant, float speedMultiplier)
+                {
+                    explosionPart.SetSpeedMultiplier(speedMultiplier);
+                    explosionPart.timeAnimation.SetDirection(direction, bInstant);
+                }
+
+                private void TransitionModelAnimationComplete()
+                {
+                    FigureAnimationState();
+                }
+
+                protected virtual void StateChangedInt()
+                {
+                    JSONNode state = null;
+
+                    if (this.state == 0)
+                        state = cameraData["Home"];
+                    if (this.state == 1)
+                        state = cameraData["Explode"];
+                    if (this.state == 2)
+                        state = cameraData["Xray"];
+                    if (this.state == 3)
+                        state = cameraData["Info"];
+
+                    if(state != null)
+                    {
+                        rotator.minZoom = state["ZoomMin"].AsFloat;
+                        rotator.maxZoom = state["ZoomMax"].AsFloat;
+
+                        Vector3 pos = new Vector3(state["Position"]["x"].AsFloat, state["Position"]["y"].AsFloat, state["Position"]["z"].AsFloat);
+
+                        endTransitionPos = pos;
+                    }                    
+
+                    if (lastClickedPart != null)
+                    {
+                        lastClickedPart.SetSlected(false);
+                        lastClickedPart = null;
+                    }
+
+                    rotator.bRotateAroundAxisY = this.state == 3 ? false : true;
+
+                    if (StateChanged != null)
+                        StateChanged();
+                }
+
+                Transform FindObjectInTreeWithName(Transform root, string name)
+                {
+                    if (root.name == name)
+                        return root;
+
+                    for (int i = 0; i < root.childCount; ++i)
+                    {
+                        Transform t = FindObjectInTreeWithName(root.GetChild(i), name);
+
+                        if (t != null)
+                            return t;
+                    }
+
+                    return null;
+                }
+
+                Vector3 bc = Vector3.zero;
+
+                protected virtual void Update()
+                {
+                    // Lerp to position.
+                    if(bUpdatePosition)
+                    {
+                        Vector3 distance = Vector3.zero;
+                        Vector3 pos = Vector3.zero;
+
+                        // Get a center point of the child meshes.
+                        if (lastClickedPart == null)
+                        {
+                            pos = endTransitionPos;
+                        }
+                        else
+                        {
+                            bc = lastClickedPart.GetBoundsCenter();
+
+                            Vector3 point = rotator.transform.InverseTransformPoint(lastClickedPart.GetBoundsCenter());
+                            Vector3 orig = modelTransform.localPosition;
+                            pos = -(point - orig);
+                        }
+
+                        distance = modelTransform.localPosition - pos;
+
+                        if (distance.sqrMagnitude > 0.000001f)
+                        {
+                            modelTransform.localPosition = Vector3.Lerp(modelTransform.localPosition, pos, Time.deltaTime * 3);
+                        }
+
+                        if (state == 3)
+                            rotator.transform.localRotation = Quaternion.Lerp(rotator.transform.localRotation, Quaternion.identity, Time.deltaTime * 3);
+                    }
+                }
+            }
+        }
+    }
+}

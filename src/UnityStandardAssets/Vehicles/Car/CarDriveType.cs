@@ -1,0 +1,9 @@
+namespace UnityStandardAssets.Vehicles.Car
+{
+  internal enum CarDriveType
+	{
+		FrontWheelDrive,
+		RearWheelDrive,
+		FourWheelDrive
+	}
+}

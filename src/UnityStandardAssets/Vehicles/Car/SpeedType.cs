@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace UnityStandardAssets.Vehicles.Car
+{
+  internal enum SpeedType
+	{
+		MPH,
+		KPH
+	}
+}
