@@ -354,9 +354,11 @@ namespace SimpleJSON
                 return new JSONData(token, JSONBinaryTag.BoolValue);
             if (token == "null")
                 return new JSONData(null);
-            // Numbers must start with '-' or a digit, which also rules out NaN and Infinity.
+            // A number starts with a digit, after an optional '-', which also rules out NaN and
+            // Infinity.
+            int digit = token[0] == '-' ? 1 : 0;
             double number;
-            if ((token[0] == '-' || char.IsDigit(token[0])) &&
+            if (digit < token.Length && token[digit] >= '0' && token[digit] <= '9' &&
                 double.TryParse(token, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
             {
                 int intNumber;

@@ -15,7 +15,6 @@ namespace UnityEngine
         public static Vector2 one { get { return new Vector2(1f, 1f); } }
 
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
-        public float sqrMagnitude { get { return x * x + y * y; } }
         public Vector2 normalized { get { Vector2 v = this; v.Normalize(); return v; } }
         public void Normalize()
         {
@@ -33,18 +32,10 @@ namespace UnityEngine
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-        public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
-        public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 1e-10f; }
-        public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
-
-        public override bool Equals(object other) { return other is Vector2 v && x.Equals(v.x) && y.Equals(v.y); }
-        public override int GetHashCode() { return HashCode.Combine(x, y); }
-        public override string ToString() { return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ")"; }
     }
 
     public struct Vector3
@@ -76,7 +67,7 @@ namespace UnityEngine
         }
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
         public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
-        public static Vector3 Cross(Vector3 a, Vector3 b)
+        internal static Vector3 Cross(Vector3 a, Vector3 b)
         {
             return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         }
@@ -92,23 +83,19 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
         public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
         public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 1e-10f; }
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
 
         public override bool Equals(object other) { return other is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z); }
         public override int GetHashCode() { return HashCode.Combine(x, y, z); }
-        public override string ToString() { return "(" + x.ToString("F2") + ", " + y.ToString("F2") + ", " + z.ToString("F2") + ")"; }
     }
 
     public struct Vector4
     {
         public float x, y, z, w;
 
-        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-
-        public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
+        public static Vector4 zero { get { return new Vector4(); } }
     }
 
     public struct Quaternion
@@ -138,35 +125,37 @@ namespace UnityEngine
         {
             get
             {
-                Quaternion q = Normalized(this);
-                // Entries of the rotation matrix R = Ry * Rx * Rz.
-                float m02 = 2f * (q.x * q.z + q.y * q.w), m22 = 1f - 2f * (q.x * q.x + q.y * q.y);
-                float m10 = 2f * (q.x * q.y + q.z * q.w), m11 = 1f - 2f * (q.x * q.x + q.z * q.z);
-                float m12 = 2f * (q.y * q.z - q.x * q.w);
-                float ex, ey, ez;
-                if (Math.Abs(m12) < 0.999999f)
+                double n = Math.Sqrt((double)x * x + (double)y * y + (double)z * z + (double)w * w);
+                if (n < 1e-12) return Vector3.zero;
+                double qx = x / n, qy = y / n, qz = z / n, qw = w / n;
+                // Entries of the rotation matrix R = Ry * Rx * Rz, where m12 = -sin(x).
+                double m02 = 2 * (qx * qz + qy * qw), m22 = 1 - 2 * (qx * qx + qy * qy);
+                double m10 = 2 * (qx * qy + qz * qw), m11 = 1 - 2 * (qx * qx + qz * qz);
+                double m12 = 2 * (qy * qz - qx * qw);
+                double cx = Math.Sqrt(m02 * m02 + m22 * m22);
+                double ex = Math.Atan2(-m12, cx), ey, ez;
+                if (cx > 1e-9)
                 {
-                    ex = (float)Math.Asin(-m12);
-                    ey = (float)Math.Atan2(m02, m22);
-                    ez = (float)Math.Atan2(m10, m11);
+                    ey = Math.Atan2(m02, m22);
+                    ez = Math.Atan2(m10, m11);
                 }
                 else
                 {
-                    // Gimbal lock (x = +-90): put the whole roll into y.
-                    float m00 = 1f - 2f * (q.y * q.y + q.z * q.z), m20 = 2f * (q.x * q.z - q.y * q.w);
-                    ex = m12 < 0f ? (float)Math.PI * 0.5f : -(float)Math.PI * 0.5f;
-                    ey = (float)Math.Atan2(-m20, m00);
-                    ez = 0f;
+                    // Gimbal lock (x = +-90): y and z turn about the same axis, so all of it goes to y.
+                    double m00 = 1 - 2 * (qy * qy + qz * qz), m20 = 2 * (qx * qz - qy * qw);
+                    ey = Math.Atan2(-m20, m00);
+                    ez = 0;
                 }
-                return new Vector3(Wrap360(ex * Mathf.Rad2Deg), Wrap360(ey * Mathf.Rad2Deg), Wrap360(ez * Mathf.Rad2Deg));
+                return new Vector3(Wrap360(ex), Wrap360(ey), Wrap360(ez));
             }
         }
 
-        static float Wrap360(float a)
+        static float Wrap360(double radians)
         {
-            a %= 360f;
-            if (a < 0f) a += 360f;
-            return a >= 360f ? 0f : a;
+            double a = radians * (180.0 / Math.PI) % 360.0;
+            if (a <= 0) a += 360.0;
+            float f = (float)a;
+            return f >= 360f ? 0f : f;
         }
 
         static Quaternion Normalized(Quaternion q)
@@ -198,14 +187,15 @@ namespace UnityEngine
             Vector3 f = from.normalized, t = to.normalized;
             if (f == Vector3.zero || t == Vector3.zero) return identity;
             float d = Vector3.Dot(f, t);
-            if (d > 0.999999f) return identity;
-            if (d < -0.999999f)
+            Vector3 c = Vector3.Cross(f, t);
+            if (d < 0f && c.sqrMagnitude < 1e-12f)
             {
+                // Opposite directions: half a turn about any axis perpendicular to from.
                 Vector3 axis = Vector3.Cross(f, Vector3.right);
                 if (axis.sqrMagnitude < 1e-6f) axis = Vector3.Cross(f, Vector3.up);
                 return AngleAxis(180f, axis);
             }
-            Vector3 c = Vector3.Cross(f, t);
+            // Half-angle quaternion: (from x to, 1 + from . to), normalised.
             return Normalized(new Quaternion(c.x, c.y, c.z, 1f + d));
         }
 
@@ -258,11 +248,9 @@ namespace UnityEngine
         public static Vector3 operator *(Quaternion q, Vector3 v)
         {
             Vector3 u = new Vector3(q.x, q.y, q.z);
-            Vector3 t = 2f * Vector3.Cross(u, v);
-            return v + q.w * t + Vector3.Cross(u, t);
+            Vector3 t = Vector3.Cross(u, v) * 2f;
+            return v + t * q.w + Vector3.Cross(u, t);
         }
-
-        public override string ToString() { return "(" + x.ToString("F5") + ", " + y.ToString("F5") + ", " + z.ToString("F5") + ", " + w.ToString("F5") + ")"; }
     }
 
     public struct Color
@@ -279,15 +267,11 @@ namespace UnityEngine
             t = Mathf.Clamp01(t);
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
-
-        public override string ToString() { return "RGBA(" + r.ToString("F3") + ", " + g.ToString("F3") + ", " + b.ToString("F3") + ", " + a.ToString("F3") + ")"; }
     }
 
     public struct Color32
     {
         public byte r, g, b, a;
-
-        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
     }
 
     public struct Rect
@@ -297,10 +281,10 @@ namespace UnityEngine
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
         public Vector2 size { get { return new Vector2(width, height); } }
-        public float xMin { get { return Math.Min(x, x + width); } }
-        public float xMax { get { return Math.Max(x, x + width); } }
-        public float yMin { get { return Math.Min(y, y + height); } }
-        public float yMax { get { return Math.Max(y, y + height); } }
+        public float xMin { get { return x; } }
+        public float xMax { get { return x + width; } }
+        public float yMin { get { return y; } }
+        public float yMax { get { return y + height; } }
     }
 
     public struct Bounds
@@ -324,8 +308,8 @@ namespace UnityEngine
 
     public struct Plane
     {
-        public Vector3 normal;
-        public float distance;
+        Vector3 normal;
+        float distance;
 
         public Plane(Vector3 inNormal, Vector3 inPoint)
         {
@@ -338,7 +322,7 @@ namespace UnityEngine
         {
             float vdot = Vector3.Dot(ray.direction, normal);
             float ndot = -Vector3.Dot(ray.origin, normal) - distance;
-            if (Mathf.Approximately(vdot, 0f)) { enter = 0f; return false; }
+            if (vdot == 0f) { enter = 0f; return false; }
             enter = ndot / vdot;
             return enter > 0f;
         }
@@ -348,7 +332,7 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
-        public const float Rad2Deg = 180f / PI;
+        internal const float Rad2Deg = 180f / PI;
         public const float Infinity = float.PositiveInfinity;
 
         public static float Sin(float f) { return (float)Math.Sin(f); }
@@ -358,6 +342,7 @@ namespace UnityEngine
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Abs(float f) { return Math.Abs(f); }
+        public static int Abs(int i) { return Math.Abs(i); }
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
@@ -367,13 +352,9 @@ namespace UnityEngine
 
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
         public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
-        public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
+        internal static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
         public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
-        public static bool Approximately(float a, float b)
-        {
-            return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
-        }
     }
 }
