@@ -70,6 +70,12 @@ public class AnimSliderPartDeux : MonoBehaviour
         StateManager.instance.AllowTransitions();
     }
 
+    public void ResetAnim()
+    {
+        PauseAnim();
+        UpdateSliderNormPos(0f);
+    }
+
     public void HandlePress()
     {
         Messenger.Broadcast<bool>("Camera Enabled", false);

@@ -1,10 +1,5 @@
 using UnityEngine;
 
-public enum MotionAxis
-{
-    X, Y, Z
-}
-
 public class DiaphramParticleHandler : MonoBehaviour
 {
     [SerializeField]
@@ -164,7 +159,7 @@ public class DiaphramParticleHandler : MonoBehaviour
         }
 
         //update the airflow
-        if (FlowManager.instance != null && FlowManager.instance.isFlowing && !FlowManager.instance.isPriming)
+        if (FlowManagerBasic.instance != null && FlowManagerBasic.instance.isFlowing && !FlowManagerBasic.instance.isPriming)
         {
             float airflowPercent;
             airflowPercent = 1f - ((percent - .5f) * 2f);
@@ -282,11 +277,11 @@ public class DiaphramParticleHandler : MonoBehaviour
     {
         if (!forceUpdateAirflowLine)
         {
-            if (FlowManager.instance != null)
+            if (FlowManagerBasic.instance != null)
             {
-                if (!FlowManager.instance.isFlowing && FlowManager.instance.isPriming)
+                if (!FlowManagerBasic.instance.isFlowing && FlowManagerBasic.instance.isPriming)
                     percent = 1f;
-                else if (!FlowManager.instance.isFlowing)
+                else if (!FlowManagerBasic.instance.isFlowing)
                     percent = 0f;
             }
 

@@ -18,6 +18,15 @@ public class FlowManagerBasic : MonoBehaviour
     {
         get { return worldSpeed; }
     }
+    public bool isFlowing
+    {
+        get { return worldSpeed > 0f; }
+    }
+    // The basic flow has no priming stage.
+    public bool isPriming
+    {
+        get { return false; }
+    }
 
     [SerializeField]
     private GameObject btnPlay;

@@ -59,7 +59,7 @@ public class ParticleDoubleLerpComplexinatorFuntime : MonoBehaviour
     Color c2;
     Material mat2;
 
-    FlowManager manager;
+    FlowManagerBasic manager;
 
     [SerializeField]
     private float totalWorldSpeed = 1f;
@@ -80,7 +80,7 @@ public class ParticleDoubleLerpComplexinatorFuntime : MonoBehaviour
         mat = rend.material;
         mat2 = rend.trailMaterial;
 
-        manager = FlowManager.instance;
+        manager = FlowManagerBasic.instance;
 
         c = mat.GetColor(colorValueName);
         c.a = 0f * flowAlphaMult;

@@ -33,7 +33,7 @@ public class ParticleLerper : MonoBehaviour
     [SerializeField]
     private float totalWorldSpeed = 1f;
 
-    FlowManager manager;
+    FlowManagerBasic manager;
 
     [SerializeField]
     private bool isOffDuringPriming;
@@ -49,7 +49,7 @@ public class ParticleLerper : MonoBehaviour
         mat = rend.material;
         mat2 = rend.trailMaterial;
 
-        manager = FlowManager.instance;
+        manager = FlowManagerBasic.instance;
 
         c = mat.GetColor(colorValueName);
         c.a = 0f * alphaMultiplier;

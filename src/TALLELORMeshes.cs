@@ -22,7 +22,7 @@ public class TALLELORMeshes : MonoBehaviour
     private string curView;
     private Animator transition;
 
-    public AnimationSlider animSlider;
+    public AnimSliderPartDeux animSlider;
     public PartsInfoBox partsInfoBox;
     public Animator partsInfoBoxAnimator;
     private bool partsInfoBoxVisible = false;
@@ -61,9 +61,9 @@ public class TALLELORMeshes : MonoBehaviour
         {
             case "PLAY":
                 nextMesh = playMesh;
-                animSlider.resetAnimation();
+                animSlider.ResetAnim();
                 // The slider is hidden and reset here; only PARTS shows it and starts playback.
-                animSlider.NoPlay = true;
+                animSlider.SetSliderActive(false);
                 isInPartsMode = false;
                 Messenger.Broadcast<string>("Zoom Cam", "in");
                 break;
@@ -73,9 +73,9 @@ public class TALLELORMeshes : MonoBehaviour
                 Messenger.Broadcast<string>("Zoom Cam", "in");
                 break;
             case "PARTS":
-                animSlider.NoPlay = false;
+                animSlider.SetSliderActive(true);
                 animSlider.gameObject.SetActive(true);
-                animSlider.clickedPlayButton();
+                animSlider.PlayAnim();
 
                 nextMesh = partsMesh;
                 isInPartsMode = true;

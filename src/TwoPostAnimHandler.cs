@@ -759,7 +759,7 @@ public class TwoPostAnimHandler : MonoBehaviour
     public void ShowMenu()
     {
         isMenuShowing = !isMenuShowing;
-        MenuManager.instance.showMenu(isMenuShowing);
+        if (isMenuShowing) MainMenuUI.instance.ShowMenu(); else MainMenuUI.instance.HideMenuInstant();
     }
 
     private void UpdateBarrelFillParticles()

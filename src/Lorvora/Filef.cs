@@ -163,7 +163,7 @@ namespace Lorvora
 			public Color Color {
 				get {
 					Color newColor;
-					ColorUtility.TryParseHtmlString(colorcode, out newColor);
+					ColorUtility.TryParseHtmlString("#" + colorcode, out newColor);
 					return newColor;
 				}
 				set { colorcode = ColorUtility.ToHtmlStringRGBA(value); }

@@ -12,6 +12,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.Networking;
 using Zalrarix;
+using Resources = UnityEngine.Resources;
 
 namespace TALLELOR
 {
@@ -183,13 +184,13 @@ namespace TALLELOR
                 return;
             }
 
+            timeAnimation.SetDirection(-1, false);
             // LoadCurrentClip is started before the waiter because StartCoroutine runs it up to
             // its first yield immediately. That sets bLoadingNewClip before WaitForClipOrAnimation
             // first checks it.
             currentClipPath = localPath;
             StartCoroutine(LoadCurrentClip(currentClipPath));
             StartCoroutine(WaitForClipOrAnimation());
-            timeAnimation.SetDirection(-1, false);
         }
 
         public static void PreloadMusic(string localPath)

@@ -8,6 +8,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Zalrarix;
+using Resources = UnityEngine.Resources;
 
 namespace TALLELOR {
 public class Countdown : MonoBehaviour {

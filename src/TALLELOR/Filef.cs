@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Security.Cryptography;
-using Lorvora.Assets.Bundle;
+using static Lorvora.Assets.Bundle;
 using Zalrarix;
 
 using UnityEngine;

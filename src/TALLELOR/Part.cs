@@ -17,6 +17,19 @@ namespace TALLELOR
                 public Event StateChanged;
                 public EventStringArg PartClicked;
 
+                // The values of state
+                public static class State
+                {
+                    public const int IDLE = 0;
+                    public const int PARTS = 1;
+                    public const int FLOW = 2;
+                    public const int INFO = 3;
+                }
+
+                public const int STATE_IDLE = State.IDLE;
+                public const int STATE_FLOW = State.FLOW;
+                public const int STATE_INFO = State.INFO;
+
                 [HideInInspector]
                 public Camera camera;
                 [HideInInspector]

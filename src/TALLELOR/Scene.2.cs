@@ -8,6 +8,8 @@ namespace TALLELOR
     {
         namespace Scan
         {
+            using SceneManager = UnityEngine.SceneManagement.SceneManager;
+
             public class Scene : MonoBehaviour
             {
                 // Determine (returnScene) which scene to go back to g.
@@ -69,7 +71,7 @@ namespace TALLELOR
                         else
                         {
                             NativeCamera.OpenSettings();
-                            SceneManager.LoadScene("TalleLor.Scenes.Scan");
+                            SceneManager.LoadScene("TALLELOR.Scenes.Scan");
                         }
                     }
 

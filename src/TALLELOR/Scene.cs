@@ -8,6 +8,7 @@ namespace TALLELOR
     {
         namespace Splash
         {
+            using SceneManager = UnityEngine.SceneManagement.SceneManager;
             public class Scene : MonoBehaviour
             {
                 public static string scene = "TALLELOR.Scenes.Landing";

@@ -349,7 +349,7 @@ namespace Zalrarix
 			} else if (!isDragLocked)
 			{
 				//take the panDistances and perform release velocity
-				Vector2 distance = new Vector2();
+				Vector2 releaseDistance = new Vector2();
 				// On release after an unlocked drag, the stored deltas from panDistancesIndex down
 				// to 0 are summed and divided by panDistancesIndex when it is positive.
 				int divCount = panDistancesIndex;
@@ -359,15 +359,15 @@ namespace Zalrarix
 				}
 				for (int i = divCount; i >= 0; i--)
 				{
-					distance += panDistances[i];
+					releaseDistance += panDistances[i];
 				}
 				if (divCount > 0)
 				{
-					distance /= divCount;
+					releaseDistance /= divCount;
 				}
 				// Scaling by the target frame rate turns a per-frame delta into a per-second
 				// velocity, which is multiplied by deltaTime again below.
-				panVelocity = distance * Application.targetFrameRate;
+				panVelocity = releaseDistance * Application.targetFrameRate;
 				panVelocity *= panVelocityReleaseScale;
 				isDragLocked = true;
 				panDistancesIndex = 0;

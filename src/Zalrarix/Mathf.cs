@@ -4,6 +4,18 @@ namespace Zalrarix
 {
     public class Mathf
     {
+        public const float Deg2Rad = UnityEngine.Mathf.Deg2Rad;
+
+        public static float Abs(float value) { return UnityEngine.Mathf.Abs(value); }
+        public static int Abs(int value) { return UnityEngine.Mathf.Abs(value); }
+        public static float Clamp(float value, float min, float max) { return UnityEngine.Mathf.Clamp(value, min, max); }
+        public static float Lerp(float a, float b, float t) { return UnityEngine.Mathf.Lerp(a, b, t); }
+        public static float Sqrt(float value) { return UnityEngine.Mathf.Sqrt(value); }
+        public static float Pow(float value, float power) { return UnityEngine.Mathf.Pow(value, power); }
+        public static float Cos(float value) { return UnityEngine.Mathf.Cos(value); }
+        public static float Sin(float value) { return UnityEngine.Mathf.Sin(value); }
+        public static float Tan(float value) { return UnityEngine.Mathf.Tan(value); }
+
         public static float Round(float value)
         {
             return RoundToInt(value);

@@ -20,7 +20,7 @@ namespace Zalrarix
 			instance = null;
 		}
 		
-		public static GameObject LoadPopupNoAdd(string path, bool bPauseable)
+		public static GameObject LoadPopupNoAdd(string path, bool bPauseable = false)
 		{
 			GameObject popup = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load(path, typeof(GameObject)) as GameObject);		
 			
@@ -37,7 +37,7 @@ namespace Zalrarix
 			return popup;
 		}
 		
-		public static GameObject LoadPopup(string path, bool bPauseable)
+		public static GameObject LoadPopup(string path, bool bPauseable = false)
 		{
 			if (instance == null)
 			{

@@ -2,11 +2,11 @@ using UnityEngine;
 
 namespace Zalrarix
 {
-	public class RendererExtensions
+	public static class RendererExtensions
 	{
 		private static string[] properties = new string[] { "_Color", "_FaceColor", "_TintColor" };
 		
-		public static void SetMaterialAlpha(Renderer renderer, float value)
+		public static void SetMaterialAlpha(this Renderer renderer, float value)
 		{
 			for (int i = 0; i < properties.Length; i++)
 			{
@@ -19,7 +19,7 @@ namespace Zalrarix
 			}
 		}
 		
-		public static void SetMaterialColor(Renderer renderer, Color color)
+		public static void SetMaterialColor(this Renderer renderer, Color color)
 		{
 			for (int i = 0; i < properties.Length; i++)
 			{
@@ -31,7 +31,7 @@ namespace Zalrarix
 			}
 		}
 		
-		public static Color GetMaterialColor(Renderer renderer)
+		public static Color GetMaterialColor(this Renderer renderer)
 		{
 			for (int i = 0; i < properties.Length; i++)
 			{

@@ -105,8 +105,8 @@ namespace UnityEngine
         public bool enabled { get { return enabledValue; } set { enabledValue = value; } }
         public Material material { get { return mats[0]; } set { mats[0] = value; } }
         public Material sharedMaterial { get { return mats[0]; } set { mats[0] = value; } }
-        public Material[] materials { get { return mats; } set { mats = value; } }
-        public Material[] sharedMaterials { get { return mats; } set { mats = value; } }
+        public Material[] materials { get { return (Material[])mats.Clone(); } set { mats = (Material[])value.Clone(); } }
+        public Material[] sharedMaterials { get { return (Material[])mats.Clone(); } set { mats = (Material[])value.Clone(); } }
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
         public bool isVisible { get { return enabledValue && gameObject.activeInHierarchy; } }
         public int sortingOrder { get; set; }
@@ -252,7 +252,7 @@ namespace UnityEngine
         public EmissionModule emission { get { return new EmissionModule(this); } }
         public NoiseModule noise { get { return new NoiseModule(this); } }
         public ShapeModule shape { get { return new ShapeModule(this); } }
-        internal float simulationSpeedValue = 1f, rateValue = 10f, noiseStrength = 1f, shapeRadius = 1f, startSpeedValue = 5f, startLifetimeValue = 5f;
+        internal float gravityModifierValue, simulationSpeedValue = 1f, rateValue = 10f, noiseStrength = 1f, shapeRadius = 1f, startSpeedValue = 5f, startLifetimeValue = 5f;
         internal bool emissionEnabled = true, noiseEnabled;
         internal Color startColorValue = Color.white;
         internal Vector3 shapeScale = Vector3.one, shapePosition;
@@ -265,6 +265,7 @@ namespace UnityEngine
             public MinMaxCurve startSpeed { get { return ps.startSpeedValue; } set { ps.startSpeedValue = value.constant; } }
             public MinMaxCurve startLifetime { get { return ps.startLifetimeValue; } set { ps.startLifetimeValue = value.constant; } }
             public MinMaxGradient startColor { get { return ps.startColorValue; } set { ps.startColorValue = value.color; } }
+            public MinMaxCurve gravityModifier { get { return ps.gravityModifierValue; } set { ps.gravityModifierValue = value.constant; } }
         }
         public struct EmissionModule
         {

@@ -30,8 +30,9 @@ namespace UnityEngine
             {
                 string set = Environment.GetEnvironmentVariable("ENGINE_DATA_PATH");
                 if (!string.IsNullOrEmpty(set)) return set;
-                for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-                    if (File.Exists(Path.Combine(dir.FullName, "src", "Catalogue.csproj"))) return Path.Combine(dir.FullName, "src");
+                foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+                    for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                        if (File.Exists(Path.Combine(dir.FullName, "src", "Catalogue.csproj"))) return Path.Combine(dir.FullName, "src");
                 return Directory.GetCurrentDirectory();
             }
         }

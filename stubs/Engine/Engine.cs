@@ -71,6 +71,7 @@ namespace UnityEngine
             foreach (GameObject r in roots.ToArray()) DestroyNow(r);
             roots.Clear(); behaviours.Clear(); pendingDestroy.Clear(); timedDestroy.Clear();
             coroutines.Clear(); invokes.Clear(); endOfFrame.Clear();
+            mouseDownOn = null;
             SceneManagement.SceneManager.ResetState();
             Resources.ResetState();
             Input.ResetState();
@@ -82,6 +83,7 @@ namespace UnityEngine
         {
             Time.Advance();
             Input.BeginFrame();
+            SendMouseEvents();
 
             foreach (var pair in timedDestroy.ToArray())
                 if (pair.Key <= Time.time) { timedDestroy.Remove(pair); DestroyNow(pair.Value); }
@@ -113,6 +115,29 @@ namespace UnityEngine
         }
 
         public static void Frames(int n) { for (int i = 0; i < n; i++) Step(); }
+
+        // The mouse messages the engine sends to the scripts of the collider under the finger.
+        static GameObject mouseDownOn;
+        static void SendMouseEvents()
+        {
+            GameObject under = Physics.underFinger != null && Physics.underFinger.activeInHierarchy && Physics.underFinger.GetComponent<Collider>() != null ? Physics.underFinger : null;
+            if (Input.GetMouseButtonDown(0) && under != null) { mouseDownOn = under; under.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver); }
+            else if (Input.GetMouseButton(0) && mouseDownOn != null && mouseDownOn.activeInHierarchy) mouseDownOn.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
+            if (Input.GetMouseButtonUp(0) && mouseDownOn != null)
+            {
+                GameObject down = mouseDownOn;
+                mouseDownOn = null;
+                if (!down.activeInHierarchy) return;
+                down.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+                if (down == under) down.SendMessage("OnMouseUpAsButton", SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
+        internal static void SendToAll(string message, object value)
+        {
+            foreach (GameObject go in SceneObjects().ToArray())
+                if (go.activeInHierarchy) go.SendMessage(message, value, SendMessageOptions.DontRequireReceiver);
+        }
 
         // ---- Components and life cycle ----
         internal static Component AddComponent(GameObject go, Type type)

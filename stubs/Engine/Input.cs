@@ -45,12 +45,16 @@ namespace UnityEngine
         public static bool GetKeyDown(string name) { return GetKeyDown(KeyByName(name)); }
         public static bool GetButton(string name) { return GetKey(name); }
         public static float GetAxis(string name) { return axes.TryGetValue(name, out float v) ? v : 0f; }
-        public static float GetAxisRaw(string name) { return Math.Sign(GetAxis(name)); }
+        public static float GetAxisRaw(string name) { return GetAxis(name); } // axes are not smoothed here
 
         public static KeyCode KeyByName(string name)
         {
             if (Enum.TryParse(name, true, out KeyCode k)) return k;
             if (name.Length == 1 && char.IsLetterOrDigit(name[0])) return (KeyCode)char.ToLowerInvariant(name[0]);
+            // "joystick button 3" and "joystick 2 button 3": 20 buttons a joystick from JoystickButton0.
+            string[] w = name.Split(' ');
+            if (w[0] == "joystick" && w.Length >= 3 && w[w.Length - 2] == "button" && int.TryParse(w[w.Length - 1], out int b))
+                return (KeyCode)((int)KeyCode.JoystickButton0 + (w.Length == 4 && int.TryParse(w[1], out int j) ? j * 20 : 0) + b);
             return KeyCode.None;
         }
 
@@ -100,8 +104,9 @@ namespace UnityEngine
             keysDown.Clear(); keysUp.Clear();
             inputString = "";
             if (frames.Count > 0) frames.Dequeue()();
+            Event.SendKeys(keysDown, inputString);
         }
-        internal static void EndFrame() { }
+        internal static void EndFrame() { Event.SendRepaint(); }
         internal static void ResetState()
         {
             Array.Clear(held, 0, 3); Array.Clear(down, 0, 3); Array.Clear(up, 0, 3);
@@ -163,7 +168,7 @@ namespace UnityEngine
             if (c == null || !c.enabled) return false;
             float along = Vector3.Dot(go.transform.position - ray.origin, ray.direction);
             float max = float.IsInfinity(maxDistance) ? 1000f : maxDistance;
-            float d = Mathf.Clamp(along, 0.01f, max * 0.5f);
+            float d = along < 1f ? max * 0.5f : Mathf.Min(along, max * 0.5f); // an object at or behind the camera: mid-ray, where the camera sees it
             hitInfo = new RaycastHit { collider = c, point = ray.origin + ray.direction * d, normal = -ray.direction, distance = d };
             return true;
         }

@@ -81,7 +81,7 @@ namespace UnityEngine
             this.name = name;
             isAsset = asset;
             placeholder = isPlaceholder;
-            Transform t = new Transform();
+            Transform t = isPlaceholder ? new RectTransform() : new Transform(); // a placeholder may stand in for a UI object
             t.AttachTo(this);
             components.Add(t);
             if (parent != null) t.SetParentInternal(parent);

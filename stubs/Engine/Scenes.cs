@@ -42,6 +42,15 @@ namespace UnityEngine.SceneManagement
             if (Check(sceneName)) pending = sceneName;
         }
 
+        /// <summary>The stand-in's build order: the first scene, then the other scene classes by name.</summary>
+        public static void LoadScene(int buildIndex)
+        {
+            string[] build = Engine.ScriptTypes().Where(t => t.Name == "Scene" && t.Namespace != null && typeof(MonoBehaviour).IsAssignableFrom(t))
+                .Select(t => t.Namespace).OrderBy(n => n == firstScene ? "" : n, StringComparer.Ordinal).ToArray();
+            if (buildIndex >= 0 && buildIndex < build.Length) pending = build[buildIndex];
+            else Debug.LogError("Cannot load scene: Invalid scene name (empty string) and invalid build index " + buildIndex);
+        }
+
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
             if (!Check(sceneName)) return null;
@@ -74,8 +83,11 @@ namespace UnityEngine.SceneManagement
             op?.Complete();
         }
 
+        internal static string firstScene;
+
         internal static void LoadNow(string sceneName)
         {
+            if (firstScene == null) firstScene = sceneName;
             Type type = SceneType(sceneName);
             if (type == null) { Check(sceneName); return; }
             Scene previous = active;
@@ -88,11 +100,13 @@ namespace UnityEngine.SceneManagement
             sceneRoot.AddComponent(type);
             sceneLoaded?.Invoke(active, LoadSceneMode.Single);
             activeSceneChanged?.Invoke(previous, active);
+            if (previous.isLoaded) Engine.SendToAll("OnLevelWasLoaded", active.index);
         }
 
         internal static void ResetState()
         {
             active = default(Scene);
+            firstScene = null;
             pending = null;
             pendingOperation = null;
             activeSceneChanged = null;

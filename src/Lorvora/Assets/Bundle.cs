@@ -12,8 +12,8 @@ namespace Lorvora.Assets
         /** Creates a bundle with all files in a folder */
 		public static void Create(string inputFolder, string outputFile)
 		{
-			inputFolder = inputFolder.Replace('/', '\\');
-			outputFile = outputFile.Replace('/', '\\');
+			inputFolder = inputFolder.Replace('/', Path.DirectorySeparatorChar);
+			outputFile = outputFile.Replace('/', Path.DirectorySeparatorChar);
 			string error = string.Empty;
 
             /** Our bundle is composed of this class structure */
@@ -32,7 +32,7 @@ namespace Lorvora.Assets
 
                 List<string> assets = Directory.EnumerateFiles(inputFolder, "*", SearchOption.AllDirectories).ToList();
 
-                string[] pathParts = inputFolder.Split('\\');
+                string[] pathParts = inputFolder.Split(Path.DirectorySeparatorChar);
                 string outputPath = pathParts[pathParts.Length - 1];
 
                 int relativePathOffset = inputFolder.Length;
@@ -41,7 +41,7 @@ namespace Lorvora.Assets
 				{
 					using (FileStream fs2 = File.Open(assets[inputFileIndex], FileMode.Open))
 					{
-                        string relativePath = outputPath + assets[inputFileIndex].Substring(relativePathOffset);
+                        string relativePath = (outputPath + assets[inputFileIndex].Substring(relativePathOffset)).Replace(Path.DirectorySeparatorChar, '\\');
                         Console.WriteLine(assets[inputFileIndex] + " is " + fs2.Length.ToString() + " bytes in length. Relative path " + relativePath);
 
                         /** Practically speaking, Unity can't ever really read in files more than 2GBs into memory. Report back errors in the file if this is encountered */
@@ -99,7 +99,7 @@ namespace Lorvora.Assets
 			Bundle.Reader bundle = new Reader(inputBundle);
 			for (int i = 0; i < bundle.assetCount; i++)
 			{
-				string path = bundle.GetAssets()[i];
+				string path = bundle.GetAssets()[i].Replace('\\', Path.DirectorySeparatorChar);
 				if (!IsInsideFolder(outputFolder, outputFolder + path))
 					continue;
 				string targetDirectory = Path.GetDirectoryName(outputFolder + path);

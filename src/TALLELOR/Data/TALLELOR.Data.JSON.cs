@@ -37,7 +37,7 @@ namespace TALLELOR.Data
     {
       try
       {
-        byte[] bytes                      = Filef.LoadFileFromStreamingAssetsAsBytes(path);
+        byte[] bytes                      = Zalrarix.Filef.LoadFileFromStreamingAssetsAsBytes(path);
         return JsonUtility.FromJson<JSON>(System.Text.Encoding.UTF8.GetString(bytes));
       }
       catch (System.Exception e)

@@ -9,6 +9,7 @@
 using Zalrarix;
 using Zalrarix.UI;
 using UnityEngine;
+using Mathf = UnityEngine.Mathf;
 
 namespace TALLELOR.UI
 {

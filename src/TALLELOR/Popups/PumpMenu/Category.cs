@@ -5,6 +5,7 @@ using System;
 using Zalrarix;
 using Zalrarix.UI;
 using TALLELOR.Scenes.Part;
+using Resources = UnityEngine.Resources;
 
 namespace TALLELOR.Popups.PumpMenu
 {

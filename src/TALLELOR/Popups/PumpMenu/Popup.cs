@@ -7,9 +7,13 @@ using UnityEngine.SceneManagement;
 using TALLELOR.Transitions.Fade;
 using TALLELOR.Scenes.Splash;
 using TALLELOR.Scenes.Part;
+using Resources = UnityEngine.Resources;
 
 namespace TALLELOR.Popups.PumpMenu
 {
+  using SceneManager = UnityEngine.SceneManagement.SceneManager;
+  using Transition = TALLELOR.Transitions.Fade.Transition;
+
   public class Popup : TALLELOR.Popup
   {
     //Components

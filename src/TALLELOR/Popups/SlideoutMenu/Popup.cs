@@ -9,6 +9,8 @@ using Mathf = Zalrarix.Mathf;
 
 namespace TALLELOR.Popups.SlideoutMenu
 {
+	using SceneManager = UnityEngine.SceneManagement.SceneManager;
+
 	public class Popup : TALLELOR.Popup
 	{
 		new Camera						camera									= null;

@@ -6,9 +6,12 @@ using UnityEngine.SceneManagement;
 using Zalrarix;
 using Zalrarix.UI;
 using Screen = Zalrarix.Screen;
+using Resources = UnityEngine.Resources;
 
 namespace TALLELOR.Scenes.Category
 {
+	using SceneManager = UnityEngine.SceneManagement.SceneManager;
+
 	public class Scene : MonoBehaviour
     {
 		public static JSON.Category category;

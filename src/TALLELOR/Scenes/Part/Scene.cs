@@ -14,6 +14,10 @@ using Button = Zalrarix.UI.Button;
 
 namespace TALLELOR.Scenes.Part
 {
+	using Resources = UnityEngine.Resources;
+	using Mathf = UnityEngine.Mathf;
+	using Transition = TALLELOR.Transitions.Fade.Transition;
+
 	public class Scene : MonoBehaviour
 	{
 		static public string partNumber;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Zalrarix;
+using Mathf = UnityEngine.Mathf;
 
 namespace TALLELOR.Scenes.Part
 {

@@ -13,6 +13,8 @@ using SimpleJSON;
 
 namespace TALLELOR.Scenes.Part.Popups.ModelsModal
 {
+using PopupManager = Zalrarix.PopupManager;
+
 public class Popup : TALLELOR.Popup
 {
 	// Private

@@ -8,6 +8,8 @@ using TMPro;
 
 namespace TALLELOR.Scenes.Part.Popups.PartModal
 {
+  using PopupManager = Zalrarix.PopupManager;
+
   public class Popup : TALLELOR.Popup
   {
     private Vector2 contentOriginalPosition = Vector3.zero;

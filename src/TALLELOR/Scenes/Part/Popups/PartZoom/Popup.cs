@@ -30,7 +30,7 @@ namespace TALLELOR.Scenes.Part.Popups.PartZoom
 			scrollpaneVContent = scrollpaneV.transform.Find("Content");
 			scrollpaneV.Init(Scrollpane.Axis.Vertical, (scrollpaneV.transform as RectTransform).sizeDelta.y, new Transform[] { scrollpaneVContent }, false, true, 0.0f, camera);
 			scrollpaneV.SetPointerTargets(new Button[] { btnScrollV }, true);
-			scrollpaneV.SetLength((scrollpaneVContent as RectTransform).sizeDelta.y);
+			scrollpaneV.SetLength((scrollpaneVContent as RectTransform).sizeDelta.y, true);
 			scrollpaneV.orthographicScale = GameInstance.GetOthographicScaleForZoomUI();
 
 			txtName = scrollpaneVContent.Find("TxtName").GetComponent<TextMeshProUGUI>();
@@ -133,7 +133,7 @@ namespace TALLELOR.Scenes.Part.Popups.PartZoom
 			var contentSize = (scrollpaneVContent as RectTransform).sizeDelta;
 			contentSize.y += -deltaY;
 			(scrollpaneVContent as RectTransform).sizeDelta = contentSize;
-			scrollpaneV.SetLength(contentSize.y);
+			scrollpaneV.SetLength(contentSize.y, true);
 		}
 		private float SetTextAndGetHeightDelta(TextMeshProUGUI txtTMPro, string text)
 		{
