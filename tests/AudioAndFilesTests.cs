@@ -125,14 +125,14 @@ namespace Tests
                 Downloader.GetAsset(server + "asset.bin", r => received = r.bytes, null, r => failure = "get: " + r.error);
                 Downloader.SaveAsset(server + "asset.bin", saved, r => bSaved = true, null, r => failure = "save: " + r.error);
                 Downloader.GetAsset(server + "gone.bin", r => failure = "got a missing asset", null, r => failure = r.error);
-                for (int i = 0; i < 2000 && failure == null; i++)
+                // Frames at the pace of the real clock, as the downloader's time-out counts frame time.
+                for (int i = 0; i < 900 && failure == null; i++)
                 {
                     Engine.Step();
-                    Thread.Sleep(2);
+                    Thread.Sleep(16);
                 }
                 listener.Stop();
 
-                Assert.Equal("x", failure + "/" + (received == null) + "/" + bSaved);
                 Assert.Equal(asset, received);
                 Assert.True(bSaved);
                 Assert.Equal(asset, File.ReadAllBytes(saved));
@@ -175,6 +175,19 @@ namespace Tests
             Assert.Equal("FF330099", colour.colorcode);
             Color back = colour;
             Assert.Equal(new Color(1f, 0.2f, 0f, 0.6f), back);
+        }
+
+        [Fact]
+        public void AnimationClipTextureAnimator_PicksTheFrameOfANormalizedTime()
+        {
+            Engine.Reset();
+            var animator = new AnimationClipTextureAnimator();
+            animator.AddAnimation("Spin", new System.Collections.Generic.List<string> { "Frames/F0", "Frames/F1", "Frames/F2", "Frames/F3" });
+
+            Assert.Equal("F0", animator.GetTexture("Spin", -0.5f).name);
+            Assert.Equal("F2", animator.GetTexture("Spin", 0.6f).name);
+            Assert.Equal("F3", animator.GetTexture("Spin", 1f).name);
+            Assert.Null(animator.GetTexture("Walk", 0.5f));
         }
 
         [Fact]
