@@ -52,6 +52,8 @@ namespace Tests
             Assert.Equal(310f, rotator.transform.eulerAngles.y, 2);
             RunQueued();
 
+            // A second finger spreading away: past maxZoom (2) the pinch is damped and held under
+            // maxZoomStop (2.5); let go, the zoom springs back to 2.
             Physics.underFinger = part;
             Input.SetTouches(Finger(0, 900));
             Engine.Frames(2);
@@ -112,6 +114,27 @@ namespace Tests
 
             // Leftward gives 1; the vertical swipe is not on the swiper's axis.
             Assert.Equal(new[] { "1" }, receiver.directions);
+        }
+
+        [Fact]
+        public void Slider_DragMovesTheKnobAlongItsTrackUpToTheEnd()
+        {
+            Camera cam = Start();
+            GameObject knob = new GameObject("Knob", typeof(BoxCollider));
+            var slider = knob.AddComponent<Zalrarix.UI.Slider>();
+            slider.Init(cam, Zalrarix.UI.Slider.Axis.Horizontal, 4f, false);
+
+            // 100 px at 10 units with a 60-degree view is 100 * 2 * 10 * tan(30) / 1080 = 1.07
+            // units of the 4 long track.
+            Input.QueueDrag(knob, 100, 0);
+            RunQueued();
+            Assert.Equal(1.069f / 4f, slider.GetPercent(), 2);
+            Assert.False(slider.GetSelected());
+
+            Input.QueueDrag(knob, 1000, 0);
+            RunQueued();
+            Assert.Equal(1f, slider.GetPercent());
+            Assert.Equal(2f, knob.transform.position.x, 4);
         }
 
         [Fact]

@@ -837,5 +837,16 @@ namespace Zalrarix
             return iDepth;
         }
         #endregion
+
+        // Joystick axes and buttons by name, as the engine's input reads them
+        public static float GetAxisRaw(string axisName)
+        {
+            return UnityEngine.Input.GetAxisRaw(axisName);
+        }
+
+        public static bool GetKey(string name)
+        {
+            return UnityEngine.Input.GetKey(name);
+        }
     }
 }

@@ -162,7 +162,7 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             hitInfo = new RaycastHit();
-            GameObject go = underFinger;
+            GameObject go = Camera.UnderFinger(ray, underFinger);
             if (go == null || !go.activeInHierarchy || ((1 << go.layer) & layerMask) == 0) return false;
             Collider c = go.GetComponent<Collider>();
             if (c == null || !c.enabled) return false;
