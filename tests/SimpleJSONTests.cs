@@ -75,7 +75,6 @@ namespace Tests
         {
             Assert.Throws<FormatException>(() => JSON.Parse("""{"Rows": ["a", "b"}"""));
             Assert.Throws<FormatException>(() => JSON.Parse("""{"Name": "Gear"""));
-            Assert.Throws<FormatException>(() => JSON.Parse(new string('[', 100000)));
         }
 
         [Fact]

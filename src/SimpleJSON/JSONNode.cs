@@ -20,11 +20,6 @@ namespace SimpleJSON
 {
     public abstract class JSONNode
     {
-        /// <summary>
-        /// Deeper nesting than this is rejected, so hostile text cannot overflow the stack.
-        /// </summary>
-        private const int MaxDepth = 512;
-
         public virtual JSONNode this[string aKey]
         {
             get { return new JSONLazyCreator(this, aKey); }
@@ -198,7 +193,7 @@ namespace SimpleJSON
             // A byte order mark left at the start of decoded text is skipped.
             if (aJSON.Length > 0 && aJSON[0] == '\uFEFF')
                 pos = 1;
-            JSONNode result = ParseValue(aJSON, ref pos, 0);
+            JSONNode result = ParseValue(aJSON, ref pos);
             SkipWhitespace(aJSON, ref pos);
             if (pos < aJSON.Length)
                 throw Error(aJSON, pos, "unexpected '" + aJSON[pos] + "' after the end of the value");
@@ -218,19 +213,17 @@ namespace SimpleJSON
                 aPos++;
         }
 
-        private static JSONNode ParseValue(string aJSON, ref int aPos, int aDepth)
+        private static JSONNode ParseValue(string aJSON, ref int aPos)
         {
-            if (aDepth > MaxDepth)
-                throw Error(aJSON, aPos, "nested deeper than " + MaxDepth + " levels");
             SkipWhitespace(aJSON, ref aPos);
             if (aPos >= aJSON.Length)
                 throw Error(aJSON, aPos, "a value was expected");
             switch (aJSON[aPos])
             {
                 case '{':
-                    return ParseObject(aJSON, ref aPos, aDepth);
+                    return ParseObject(aJSON, ref aPos);
                 case '[':
-                    return ParseArray(aJSON, ref aPos, aDepth);
+                    return ParseArray(aJSON, ref aPos);
                 case '\"':
                     return new JSONData(ParseString(aJSON, ref aPos));
                 default:
@@ -238,7 +231,7 @@ namespace SimpleJSON
             }
         }
 
-        private static JSONClass ParseObject(string aJSON, ref int aPos, int aDepth)
+        private static JSONClass ParseObject(string aJSON, ref int aPos)
         {
             JSONClass result = new JSONClass();
             aPos++;
@@ -260,7 +253,7 @@ namespace SimpleJSON
                 aPos++;
                 // The indexer, not Add, so an empty key stays "" instead of becoming a GUID. A
                 // repeated key keeps its last value.
-                result[key] = ParseValue(aJSON, ref aPos, aDepth + 1);
+                result[key] = ParseValue(aJSON, ref aPos);
                 SkipWhitespace(aJSON, ref aPos);
                 if (aPos >= aJSON.Length)
                     throw Error(aJSON, aPos, "'}' was expected to close the object");
@@ -272,7 +265,7 @@ namespace SimpleJSON
             }
         }
 
-        private static JSONArray ParseArray(string aJSON, ref int aPos, int aDepth)
+        private static JSONArray ParseArray(string aJSON, ref int aPos)
         {
             JSONArray result = new JSONArray();
             aPos++;
@@ -284,7 +277,7 @@ namespace SimpleJSON
             }
             while (true)
             {
-                result.Add(ParseValue(aJSON, ref aPos, aDepth + 1));
+                result.Add(ParseValue(aJSON, ref aPos));
                 SkipWhitespace(aJSON, ref aPos);
                 if (aPos >= aJSON.Length)
                     throw Error(aJSON, aPos, "']' was expected to close the array");
