@@ -251,6 +251,7 @@ namespace UnityEngine
             {
                 var go = new GameObject(Path.GetFileName(path), true, true);
                 go.resourcePath = path;
+                ApplyPrefabFile(go, file + ".prefab.json");
                 return go;
             }
             if (typeof(Component).IsAssignableFrom(type))

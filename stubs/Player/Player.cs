@@ -81,6 +81,10 @@ public static class Player
     /// <summary>A hierarchy path from a root object, e.g. TALLELOR.Scenes.Landing/Content/Preview/BtnLearnMore.</summary>
     public static GameObject FindPath(string path)
     {
+        // An object that is there wins over one that a placeholder would make; of several with the
+        // same path (two popups of one prefab), the last, which is drawn on top.
+        GameObject there = Engine.SceneObjects().LastOrDefault(g => PathOf(g) == path);
+        if (there != null) return there;
         foreach (GameObject root in Engine.Roots())
         {
             if (path == root.name) return root;
@@ -91,6 +95,13 @@ public static class Player
             }
         }
         return null;
+    }
+
+    static string PathOf(GameObject go)
+    {
+        string path = go.name;
+        for (Transform t = go.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+        return path;
     }
 
     static void Dump(GameObject go, int depth, StringBuilder sb)
