@@ -57,6 +57,12 @@ namespace Zalrarix
 		// Positive runs toward the end, negative toward the start; bInstant jumps there and completes at once
 		public void SetDirection(int value, bool bInstant = false)
 		{
+			// The direction it already runs in, with the time at that end, changes nothing
+			if (!bInstant && value != 0 && value == direction && time == (value > 0 ? lengthInSeconds : 0.0f))
+			{
+				return;
+			}
+			
 			direction = value;
 			
 			if (SetDirectionCallback != null)

@@ -3,8 +3,8 @@ using UnityEngine;
 
 namespace Lorvora.Animation
 {
-	// Plays animation clips by name, like the legacy Animation component: each clip has a state
-	// that can be played, stopped, weighted and scrubbed. A clip is the AnimationClip asset of its name.
+	// Animation clips by name, like the legacy Animation component: each clip has a state that is
+	// played, stopped, weighted and scrubbed. A clip is the AnimationClip asset of its name.
 	public class QuickClips : MonoBehaviour
 	{
 		public class State
@@ -76,25 +76,12 @@ namespace Lorvora.Animation
 			}
 		}
 
-		// Stops the clip and rewinds it
 		public void Stop(string name)
 		{
 			State state = this[name];
 			if (state != null)
 			{
 				state.isPlaying = false;
-				state.time = 0f;
-			}
-		}
-
-		private void Update()
-		{
-			foreach (State state in states.Values)
-			{
-				if (state.isPlaying)
-				{
-					state.time = (state.time + UnityEngine.Time.deltaTime) % state.length;
-				}
 			}
 		}
 	}
