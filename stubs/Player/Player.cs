@@ -13,11 +13,16 @@ public static class Player
 {
     public const string FirstScene = "TALLELOR.Scenes.Splash";
 
+    // The program keeps the frames to the clock, as the engine does, so that work on other
+    // threads (the QR decoder) and downloads get their real time; tests run the frames at once.
+    static bool realTime;
+
     public static int Main(string[] args)
     {
         // Loads the scripts' assembly so that its types are found by name.
         System.Reflection.Assembly.Load("Catalogue");
         Engine.Boot(FirstScene);
+        realTime = true;
         TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
         string line;
         while ((line = input.ReadLine()) != null)
@@ -41,7 +46,14 @@ public static class Player
             case "frames": Engine.Frames(int.Parse(words[1])); return "";
             case "seconds":
                 float until = Time.unscaledTime + float.Parse(words[1], CultureInfo.InvariantCulture);
-                while (Time.unscaledTime < until) Engine.Step();
+                var clock = System.Diagnostics.Stopwatch.StartNew();
+                float start = Time.unscaledTime;
+                while (Time.unscaledTime < until)
+                {
+                    Engine.Step();
+                    int ahead = (int)((Time.unscaledTime - start) * 1000 - clock.ElapsedMilliseconds);
+                    if (realTime && ahead > 0) System.Threading.Thread.Sleep(ahead);
+                }
                 return "";
             case "tap":
             {
