@@ -94,7 +94,6 @@ namespace UnityEngine
             Vector2 v = ScreenToViewport(p);
             return ViewportToWorldPoint(new Vector3(v.x, v.y, p.z));
         }
-        public Vector3 ScreenToViewportPoint(Vector3 p) { Vector2 v = ScreenToViewport(p); return new Vector3(v.x, v.y, p.z); }
         public void Render() { }
     }
 
@@ -123,12 +122,6 @@ namespace UnityEngine
     {
         public Material trailMaterial { get; set; }
     }
-    public partial class LineRenderer : Renderer { }
-    public partial class MeshFilter : Component
-    {
-        public Mesh mesh { get; set; } = new Mesh();
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
-    }
 
     public partial class Collider : Component
     {
@@ -137,20 +130,11 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
         public PhysicMaterial material { get; set; }
-        public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
     }
     public partial class BoxCollider : Collider
     {
         public Vector3 size { get; set; } = Vector3.one;
         public Vector3 center { get; set; }
-    }
-    public partial class SphereCollider : Collider { public float radius { get; set; } = 0.5f; }
-    public partial class MeshCollider : Collider { }
-    public partial class Rigidbody : Component
-    {
-        public Vector3 velocity { get; set; }
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
     }
 
     public partial class Animator : Behaviour
@@ -235,7 +219,6 @@ namespace UnityEngine
         public void UnPause() { startedAt = Time.unscaledTime; playing = true; }
         public void PlayOneShot(AudioClip c, float volumeScale = 1f) { }
     }
-    public partial class AudioListener : Behaviour { }
     public partial class Light : Behaviour { public float intensity { get; set; } = 1; public Color color { get; set; } = Color.white; }
 
     public partial class ParticleSystem : Component
@@ -340,14 +323,12 @@ namespace UnityEngine
         internal byte[] encoded;
         public void Apply(bool updateMipmaps = true) { }
         public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-        public void SetPixels32(Color32[] colors) { pixels = (Color32[])colors.Clone(); }
         public byte[] GetRawTextureData()
         {
             var bytes = new byte[pixels.Length * 4];
             for (int i = 0; i < pixels.Length; i++) { bytes[i * 4] = pixels[i].r; bytes[i * 4 + 1] = pixels[i].g; bytes[i * 4 + 2] = pixels[i].b; bytes[i * 4 + 3] = pixels[i].a; }
             return bytes;
         }
-        public byte[] EncodeToPNG() { return encoded; }
     }
     public partial class RenderTexture : Texture
     {

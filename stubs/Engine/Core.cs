@@ -105,13 +105,8 @@ namespace UnityEngine
         public static int height { get { return h; } }
         public static float dpi { get { return 96f; } }
         public static Rect safeArea { get { return new Rect(0, 0, w, h); } }
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; }
         public static void SetResolution(int width, int height, bool fullscreen) { w = width; h = height; }
     }
-
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
 
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
@@ -128,22 +123,16 @@ namespace UnityEngine
         }
         public static void Log(object message) { Write("", message); }
         public static void Log(object message, Object context) { Write("", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("[Warning] ", message); }
         public static void LogWarning(object message, Object context) { Write("[Warning] ", message); }
         public static void LogError(object message) { Write("[Error] ", message); }
         public static void LogError(object message, Object context) { Write("[Error] ", message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write("[Error] ", string.Format(format, args)); }
         public static void LogException(Exception e) { Write("[Exception] ", e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0) { }
     }
 
     public static class Random
     {
         static System.Random rng = new System.Random(1);
-        public static void InitState(int seed) { rng = new System.Random(seed); }
-        public static float value { get { return (float)rng.NextDouble(); } }
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
     }
@@ -157,8 +146,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { values[key] = value; }
         public static void SetFloat(string key, float value) { values[key] = value; }
         public static void SetString(string key, string value) { values[key] = value; }
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); }
         public static void Save() { }
     }
 
@@ -172,17 +159,11 @@ namespace UnityEngine
         {
             return JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? new JsonSerializerOptions(options) { WriteIndented = true } : options);
         }
-        public static void FromJsonOverwrite(string json, object target)
-        {
-            object read = FromJson(json, target.GetType());
-            foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)) f.SetValue(target, f.GetValue(read));
-        }
     }
 
     public static class QualitySettings
     {
         static int level = 3;
-        public static int GetQualityLevel() { return level; }
         public static void IncreaseLevel(bool applyExpensiveChanges = false) { level = Math.Min(5, level + 1); }
         public static void DecreaseLevel(bool applyExpensiveChanges = false) { level = Math.Max(0, level - 1); }
     }
@@ -198,9 +179,6 @@ namespace UnityEngine
     }
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
@@ -313,14 +291,12 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) { props[name] = value; }
         public Texture GetTexture(string name) { return props.TryGetValue(name, out object v) ? (Texture)v : null; }
         public void SetVector(string name, Vector4 value) { props[name] = value; }
-        public bool HasProperty(string name) { return true; }
-        public void EnableKeyword(string keyword) { props["kw:" + keyword] = true; }
-        public void DisableKeyword(string keyword) { props.Remove("kw:" + keyword); }
+        // The stand-in's plain shader has a main colour; other properties are there once set.
+        public bool HasProperty(string name) { return name == "_Color" || props.ContainsKey(name); }
     }
     public partial class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { name = name }; }
-        public static int PropertyToID(string name) { return name.GetHashCode(); }
     }
     public partial class Mesh : Object
     {

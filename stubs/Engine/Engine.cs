@@ -444,10 +444,6 @@ namespace UnityEngine
         {
             invokes.RemoveAll(c => c.target == b && (method == null || c.method == method));
         }
-        internal static bool IsInvoking(MonoBehaviour b, string method)
-        {
-            return invokes.Any(c => c.target == b && c.method == method);
-        }
 
         // ---- Coroutines ----
         internal static Coroutine StartCoroutine(MonoBehaviour b, IEnumerator routine)
@@ -498,7 +494,6 @@ namespace UnityEngine
             stack.Push(routine);
             started = Time.frameCount;
         }
-        internal bool Owns(IEnumerator routine) { return stack.Contains(routine); }
 
         internal bool Ready()
         {
@@ -506,8 +501,6 @@ namespace UnityEngine
             {
                 case null: return true;
                 case WaitForSeconds w: return Time.time >= w.until;
-                case WaitForSecondsRealtime r: return Time.realtimeSinceStartup >= r.until;
-                case CustomYieldInstruction cy: return !cy.keepWaiting;
                 case AsyncOperation op: return op.isDone;
                 case Coroutine other: return other.done || other.stopped;
                 default: return true;
@@ -527,7 +520,6 @@ namespace UnityEngine
                 waitsForEndOfFrame = y is WaitForEndOfFrame;
                 if (y is IEnumerator nested) { stack.Push(nested); continue; }
                 if (y is WaitForSeconds w) w.until = Time.time + w.seconds;
-                if (y is WaitForSecondsRealtime r) r.until = Time.realtimeSinceStartup + r.time;
                 waitingOn = y;
                 started = Time.frameCount;
                 return;
@@ -541,33 +533,7 @@ namespace UnityEngine
         internal float until;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        public float waitTime { get { return time; } set { time = value; } }
-        internal float time, until;
-        public WaitForSecondsRealtime(float time) { this.time = time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
 
     public partial class AsyncOperation : YieldInstruction
     {

@@ -29,8 +29,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; private set; }
         public static string inputString { get; private set; } = "";
         public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool anyKeyDown { get { return keysDown.Count > 0 || down.Any(d => d); } }
         public static int touchCount { get { return touchList.Count; } }
         public static Touch[] touches { get { return touchList.ToArray(); } }
         public static Touch GetTouch(int index) { return touchList[index]; }
@@ -40,7 +38,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return up[button]; }
         public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
         public static bool GetKey(string name) { return GetKey(KeyByName(name)); }
         public static bool GetKeyDown(string name) { return GetKeyDown(KeyByName(name)); }
         public static bool GetButton(string name) { return GetKey(name); }
@@ -143,7 +140,6 @@ namespace UnityEngine
         public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.GetComponent<Rigidbody>() : null; } }
     }
 
     public static class Physics

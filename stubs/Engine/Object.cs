@@ -122,7 +122,6 @@ namespace UnityEngine
         {
             return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
         }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
@@ -178,9 +177,6 @@ namespace UnityEngine
             }
             return Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == path && !path.Contains("/"));
         }
-        public static GameObject FindWithTag(string tag) { return Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
     }
 
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
@@ -199,7 +195,6 @@ namespace UnityEngine
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public Component GetComponent(string type) { return owner.GetComponent(type); }
-        public bool TryGetComponent<T>(out T component) { return owner.TryGetComponent(out component); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
@@ -231,19 +226,10 @@ namespace UnityEngine
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var m = Engine.FindMethod(GetType(), methodName, 0);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines) if (c.Owns(routine)) c.stopped = true; }
         public void StopAllCoroutines() { foreach (var c in coroutines) c.stopped = true; }
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time, -1); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.Invoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Engine.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
         public static void print(object message) { Debug.Log(message); }
     }
 
@@ -271,9 +257,6 @@ namespace UnityEngine
             parentValue.children.Remove(this);
             parentValue.children.Insert(Math.Max(0, Math.Min(index, parentValue.children.Count)), this);
         }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public bool IsChildOf(Transform other) { for (Transform t = this; t != null; t = t.parentValue) if (t == other) return true; return false; }
 
         internal void SetParentInternal(Transform p)
         {
@@ -424,14 +407,6 @@ namespace UnityEngine
             Vector2 s = sizeDelta;
             if (axis == Axis.Horizontal) s.x = size; else s.y = size;
             sizeDelta = s;
-        }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0));
-            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0));
-            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0));
-            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0));
         }
         public enum Axis { Horizontal = 0, Vertical = 1 }
     }

@@ -12,10 +12,8 @@ namespace UnityEngine
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
         public float planeDistance { get; set; } = 100f;
-        public RenderMode renderMode { get; set; }
         public float scaleFactor { get; set; } = 1f;
     }
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
 
     public partial class CanvasGroup : Behaviour
     {
@@ -34,7 +32,6 @@ namespace UnityEngine.UI
         public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return (RectTransform)gameObject.AddComponent(typeof(RectTransform)); } }
         public void SetAllDirty() { }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color = new Color(color.r, color.g, color.b, alpha); }
     }
     public abstract partial class MaskableGraphic : Graphic { }
 
@@ -88,14 +85,11 @@ namespace TMPro
 {
     using UnityEngine;
 
-    public enum TextAlignmentOptions { Left = 513, Center = 514, Right = 516, TopLeft = 257, Top = 258, MidlineLeft = 4097 }
-
     public abstract partial class TMP_Text : UnityEngine.UI.MaskableGraphic
     {
         string textValue = "";
         public virtual string text { get { return textValue; } set { textValue = value ?? ""; } }
         public float fontSize { get; set; } = 36f;
-        public TextAlignmentOptions alignment { get; set; }
         public bool enableWordWrapping { get; set; } = true;
         public float preferredHeight { get { return textBounds.size.y; } }
         public float preferredWidth { get { return textBounds.size.x; } }
