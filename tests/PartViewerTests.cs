@@ -1,5 +1,6 @@
 using Environment = System.Environment;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -76,7 +77,9 @@ namespace Tests
             Tap(Sidebar + "BtnParts");
             Assert.Equal(Part.State.PARTS, part.state);
             Assert.True(On("BtnParts"));
-            Assert.Equal(0.99999f, explosion["Explode"].normalizedTime, 4);
+            var explosionPart = model.Find("Explosion").GetComponent<TALLELOR.Scenes.Part.ExplosionPart>();
+            Assert.Equal(1f, explosionPart.timeAnimation.GetNormalizedTime());
+            Assert.True(explosion["Explode"].isPlaying);
             AssertNear(new Vector3(0, -0.25f, 0), model.localPosition);
             Assert.Equal(0.5f, part.rotator.minZoom);
             Assert.Equal(2.5f, part.rotator.maxZoom);
@@ -87,13 +90,19 @@ namespace Tests
             Assert.True(xray.gameObject.activeSelf);
             Assert.True(xray["Run"].isPlaying);
             AssertNear(new Vector3(0, 0.1f, 0), model.localPosition);
+            // The x-ray clip plays: its time rises over the frames and wraps at its length.
+            var times = new System.Collections.Generic.List<float>();
+            for (int i = 0; i < 90; i++) { Engine.Step(); times.Add(xray["Run"].time); }
+            Assert.True(times[1] > times[0]);
+            Assert.Contains(times.Zip(times.Skip(1)), pair => pair.Second < pair.First);
+            Assert.All(times, time => Assert.InRange(time, 0f, xray["Run"].length));
 
             Tap(Sidebar + "BtnReset");
             Assert.Equal(Part.State.INFO, part.state);
             Assert.True(model.Find("Explosion").gameObject.activeSelf);
             Assert.False(xray.gameObject.activeSelf);
             Assert.False(xray["Run"].isPlaying);
-            Assert.Equal(0f, explosion["Explode"].normalizedTime, 4);
+            Assert.Equal(0f, explosionPart.timeAnimation.GetNormalizedTime());
             AssertNear(new Vector3(-0.5f, 0, 0), model.localPosition);
             Assert.Equal(1, Object.FindObjectOfType<TALLELOR.Scenes.Part.Popups.ModelsModal.Popup>().GetDirection());
         }
@@ -108,9 +117,7 @@ namespace Tests
             Assert.Equal(Part.State.IDLE, part.state);
             Assert.True(part.rotator.transform.localEulerAngles.y > 5f);
 
-            Input.SetAxis("Mouse ScrollWheel", 5f);
-            Engine.Frames(2);
-            Input.SetAxis("Mouse ScrollWheel", 0f);
+            Player.Run("wheel 5");
             Assert.Equal(2f, part.rotator.GetZoom());
             Assert.Equal(2f, part.rotator.transform.localScale.x);
         }

@@ -85,9 +85,8 @@ namespace Tests
 
             lazy["Position"]["x"] = "1";
             lazy["Position"]["y"] = "2";
-            root["Rows"].Add("A,B");
 
-            Assert.Equal("""{"Gear":{"Position":{"x":"1", "y":"2"}}, "Rows":["A,B"]}""", root.ToString());
+            Assert.Equal("""{"Gear":{"Position":{"x":"1", "y":"2"}}}""", root.ToString());
         }
 
         [Fact]

@@ -4,8 +4,8 @@
  * JSONArray keeps an ordered list of children. JSONData is a leaf holding the value's text and
  * remembers whether it came from a string, a number, a boolean or null, so that ToString writes it
  * back the same way and Serialize picks the matching JSONBinaryTag. JSONLazyCreator stands for a
- * missing key: it compares equal to null, reads as empty, and writing through it creates the
- * missing object or array in its parent. Parse is a recursive descent parser that throws a
+ * missing key: it compares equal to null, reads as empty, and writing a key through it creates the
+ * missing object in its parent. Parse is a recursive descent parser that throws a
  * FormatException with the position for malformed text.
  */
 using System;
@@ -134,8 +134,8 @@ namespace SimpleJSON
 
         public static bool operator ==(JSONNode a, object b)
         {
-            // Otherwise nodes compare by reference, which is what JSONClass.Remove(JSONNode) relies
-            // on.
+            // The same node, or two null-like nodes (a JSON null, a missing key, a C# null), are
+            // equal; any other two nodes are not.
             if (ReferenceEquals(a, b))
                 return true;
             JSONNode bNode = b as JSONNode;
@@ -395,34 +395,6 @@ namespace SimpleJSON
             m_List.Add(aItem);
         }
 
-        public override JSONNode Remove(int aIndex)
-        {
-            if (aIndex < 0 || aIndex >= m_List.Count)
-                return null;
-            JSONNode tmp = m_List[aIndex];
-            m_List.RemoveAt(aIndex);
-            return tmp;
-        }
-
-        public override JSONNode Remove(JSONNode aNode)
-        {
-            // The first item that compares equal with ==, as JSONClass does.
-            int index = m_List.FindIndex(n => n == aNode);
-            if (index < 0)
-                return null;
-            m_List.RemoveAt(index);
-            return aNode;
-        }
-
-        public override IEnumerable<JSONNode> Childs
-        {
-            get
-            {
-                foreach (JSONNode N in m_List)
-                    yield return N;
-            }
-        }
-
         public override string ToString()
         {
             string result = "[";
@@ -568,15 +540,6 @@ namespace SimpleJSON
             {
                 Create(new JSONClass())[aKey] = value;
             }
-        }
-
-        public override void Add(string aKey, JSONNode aItem)
-        {
-            // Without a key the missing node becomes an array, with one an object.
-            if (string.IsNullOrEmpty(aKey))
-                Create(new JSONArray()).Add(aKey, aItem);
-            else
-                Create(new JSONClass()).Add(aKey, aItem);
         }
 
         protected override bool IsNull

@@ -341,5 +341,7 @@ namespace UnityEngine
     {
         public float length { get; set; } = 1f;
         public float frameRate { get; set; } = 30f;
+        /// <summary>Poses the object as the clip does at the time; the stand-in's clips are blank, so nothing changes.</summary>
+        public void SampleAnimation(GameObject go, float time) { }
     }
 }

@@ -67,6 +67,20 @@ namespace Lorvora.Animation
 			}
 		}
 
+		// As the engine's clip player does after the scripts' Update: applies each playing clip at
+		// its time, then moves the time on, wrapping at the clip's length
+		private void LateUpdate()
+		{
+			foreach (State state in states.Values)
+			{
+				if (state.isPlaying)
+				{
+					state.clip.SampleAnimation(gameObject, state.time);
+					state.time = (state.time + UnityEngine.Time.deltaTime) % state.length;
+				}
+			}
+		}
+
 		public void Play(string name)
 		{
 			State state = this[name];
