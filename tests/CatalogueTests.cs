@@ -152,7 +152,7 @@ namespace Tests
             Assert.Equal(3840 - 230, scrollpane.pageSize);
             Assert.True(scrollpane.GetEnableDrag());
 
-            Assert.Equal("", Player.Run("drag " + Landing + "/Content/ScrollpaneV/BtnScroll 0 300"));
+            Assert.Equal("", Player.Run("drag " + Landing + "/Content/ScrollpaneV/Content/Item.Piston Pumps 0 300"));
             Engine.Frames(60);
             float percent = scrollpane.GetSmoothPercent();
             // Each resize swaps in a new Scrollbar component.

@@ -71,6 +71,7 @@ namespace Tests
             string film = Environment.GetEnvironmentVariable("ENGINE_WEBCAM_IMAGE");
             if (film != null) File.Delete(film);
             Environment.SetEnvironmentVariable("ENGINE_WEBCAM_IMAGE", null);
+            Environment.SetEnvironmentVariable("ENGINE_CAMERA_PERMISSION", null);
         }
 
         [Fact]
@@ -104,11 +105,11 @@ namespace Tests
         {
             Start();
             Tap(Bar + "/BtnPumps");
-            // Of the objects of one name, the player taps the last: the last category, its last pump.
-            Tap(Menu + "/List/Category(Clone)");
-            Tap(Menu + "/List/Category(Clone)/Pumps/BtnPump(Clone)", 3f);
+            // Of the objects of one name, a path step picks the i-th, from 0: the first category, its second pump.
+            Tap(Menu + "/List/Category(Clone)[0]");
+            Tap(Menu + "/List/Category(Clone)[0]/Pumps/BtnPump(Clone)[1]", 3f);
 
-            Assert.Equal(TALLELOR.Data.JSON.data.categories.Last().pumps.Last().partNumber, TALLELOR.Scenes.Part.Scene.partNumber);
+            Assert.Equal(TALLELOR.Data.JSON.data.categories[0].pumps[1].partNumber, TALLELOR.Scenes.Part.Scene.partNumber);
             Assert.Equal("TALLELOR.Scenes.Part", ActiveScene());
         }
 
@@ -157,6 +158,15 @@ namespace Tests
 
             Tap("TALLELOR.Scenes.Scan/Content/Canv/BtnBack", 2f);
             Assert.Equal(from, ActiveScene());
+        }
+
+        [Fact]
+        public void QRWithTheCameraDeniedReturnsToTheLandingPage()
+        {
+            Environment.SetEnvironmentVariable("ENGINE_CAMERA_PERMISSION", "Denied");
+            Start();
+            Tap("TALLELOR.Scenes.Landing/Content/Preview/BtnQR", 3f);
+            Assert.Equal("TALLELOR.Scenes.Landing", ActiveScene());
         }
 
         [Fact]

@@ -184,13 +184,13 @@ namespace TALLELOR
                 return;
             }
 
-            timeAnimation.SetDirection(-1, false);
             // LoadCurrentClip is started before the waiter because StartCoroutine runs it up to
             // its first yield immediately. That sets bLoadingNewClip before WaitForClipOrAnimation
             // first checks it.
             currentClipPath = localPath;
             StartCoroutine(LoadCurrentClip(currentClipPath));
             StartCoroutine(WaitForClipOrAnimation());
+            timeAnimation.SetDirection(-1, false);
         }
 
         public static void PreloadMusic(string localPath)

@@ -23,13 +23,13 @@ namespace UnityEngine
         public static event Action quitting;
         public static readonly List<string> openedUrls = new List<string>();
 
-        /// <summary>The project's data folder (src/, where Resources and StreamingAssets lie); the setting ENGINE_DATA_PATH overrides it.</summary>
+        /// <summary>The project's data folder (src/, where Resources and StreamingAssets lie); the setting ENGINE_DATA_PATH overrides it. Always a full path, as the engine's are.</summary>
         public static string dataPath
         {
             get
             {
                 string set = Environment.GetEnvironmentVariable("ENGINE_DATA_PATH");
-                if (!string.IsNullOrEmpty(set)) return set;
+                if (!string.IsNullOrEmpty(set)) return Path.GetFullPath(set);
                 foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
                     for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                         if (File.Exists(Path.Combine(dir.FullName, "src", "Catalogue.csproj"))) return Path.Combine(dir.FullName, "src");
@@ -42,7 +42,7 @@ namespace UnityEngine
             get
             {
                 string path = Environment.GetEnvironmentVariable("ENGINE_PERSISTENT_PATH");
-                if (string.IsNullOrEmpty(path)) path = Path.Combine(Path.GetTempPath(), "catalogue-persistent");
+                path = Path.GetFullPath(string.IsNullOrEmpty(path) ? Path.Combine(Path.GetTempPath(), "catalogue-persistent") : path);
                 Directory.CreateDirectory(path);
                 return path;
             }

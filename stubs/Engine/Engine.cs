@@ -1,6 +1,6 @@
 // Stand-in of the game engine's player loop, written for this project: the frame loop, the
 // script life cycle, coroutines, Invoke, Destroy, SendMessage, cloning and the placeholders that
-// stand in for scene and prefab files (see README and shared/ENGINE.md).
+// stand in for scene and prefab files (see README).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -484,6 +484,7 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        readonly Stack<int> pushedAt = new Stack<int>();
         internal bool stopped, done, waitsForEndOfFrame;
         internal int started;
         object waitingOn;
@@ -515,10 +516,18 @@ namespace UnityEngine
                 IEnumerator top = stack.Peek();
                 bool more = false;
                 Engine.Call(() => more = top.MoveNext());
-                if (!more) { stack.Pop(); if (stack.Count == 0) { done = true; return; } continue; }
+                if (!more)
+                {
+                    stack.Pop();
+                    if (stack.Count == 0) { done = true; return; }
+                    // As the engine does, a nested routine that ends in the step that began it
+                    // resumes its parent on the next frame.
+                    if (pushedAt.Pop() == Time.frameCount) { waitingOn = null; waitsForEndOfFrame = false; started = Time.frameCount; return; }
+                    continue;
+                }
                 object y = top.Current;
                 waitsForEndOfFrame = y is WaitForEndOfFrame;
-                if (y is IEnumerator nested) { stack.Push(nested); continue; }
+                if (y is IEnumerator nested) { stack.Push(nested); pushedAt.Push(Time.frameCount); continue; }
                 if (y is WaitForSeconds w) w.until = Time.time + w.seconds;
                 waitingOn = y;
                 started = Time.frameCount;

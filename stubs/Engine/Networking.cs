@@ -7,7 +7,6 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -149,62 +148,15 @@ namespace UnityEngine.Networking
         }
     }
 
-    /// <summary>Keeps the bytes and makes an AudioClip of them: a WAV (PCM 8/16/24/32 bit or 32-bit
-    /// float) is decoded into its samples; another format gives a clip of length 0.</summary>
+    /// <summary>Makes a clip named after the file; the stand-in plays no sound, so the clip holds no samples.</summary>
     public partial class DownloadHandlerAudioClip : DownloadHandler
     {
         readonly string clipName;
-        AudioClip clip;
         internal DownloadHandlerAudioClip(string uri) { clipName = Path.GetFileNameWithoutExtension(uri); }
 
         public static AudioClip GetContent(UnityWebRequest www)
         {
-            var handler = (DownloadHandlerAudioClip)www.downloadHandler;
-            if (handler.clip == null) handler.clip = Decode(handler.clipName, handler.data);
-            return handler.clip;
-        }
-
-        static AudioClip Decode(string name, byte[] bytes)
-        {
-            if (bytes.Length < 12 || Encoding.ASCII.GetString(bytes, 0, 4) != "RIFF" || Encoding.ASCII.GetString(bytes, 8, 4) != "WAVE")
-                return AudioClip.Create(name, 0, 1, 44100, false);
-            int format = 1, channels = 1, rate = 44100, bits = 16;
-            for (int pos = 12; pos + 8 <= bytes.Length;)
-            {
-                string id = Encoding.ASCII.GetString(bytes, pos, 4);
-                int size = BitConverter.ToInt32(bytes, pos + 4);
-                int body = pos + 8;
-                if (id == "fmt ")
-                {
-                    format = BitConverter.ToUInt16(bytes, body);
-                    channels = BitConverter.ToUInt16(bytes, body + 2);
-                    rate = BitConverter.ToInt32(bytes, body + 4);
-                    bits = BitConverter.ToUInt16(bytes, body + 14);
-                }
-                else if (id == "data")
-                {
-                    int step = bits / 8;
-                    int frames = Math.Min(size, bytes.Length - body) / step / channels;
-                    var samples = new float[frames * channels];
-                    for (int i = 0; i < samples.Length; i++) samples[i] = Sample(bytes, body + i * step, bits, format == 3);
-                    AudioClip clip = AudioClip.Create(name, frames, channels, rate, false);
-                    clip.SetData(samples, 0);
-                    return clip;
-                }
-                pos = body + size + (size & 1);
-            }
-            return AudioClip.Create(name, 0, channels, rate, false);
-        }
-
-        static float Sample(byte[] b, int i, int bits, bool isFloat)
-        {
-            switch (bits)
-            {
-                case 8: return (b[i] - 128) / 128f;
-                case 16: return BitConverter.ToInt16(b, i) / 32768f;
-                case 24: return ((b[i] | (b[i + 1] << 8) | (b[i + 2] << 16)) << 8 >> 8) / 8388608f;
-                default: return isFloat ? BitConverter.ToSingle(b, i) : BitConverter.ToInt32(b, i) / 2147483648f;
-            }
+            return AudioClip.Create(((DownloadHandlerAudioClip)www.downloadHandler).clipName, 0, 1, 44100, false);
         }
     }
 

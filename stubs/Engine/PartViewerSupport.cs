@@ -1,4 +1,4 @@
-// Stand-in additions for the Part scene, written for this project (see shared/ENGINE.md):
+// Stand-in additions for the Part scene, written for this project (see README):
 // 1. Prefab files. A placeholder prefab makes children by name and components on request, but it
 //    cannot know what the prefab's inspector holds: a renderer's materials, a script's references.
 //    Where the project ships Resources/PATH.prefab.json beside a prefab's PATH, Resources.Load

@@ -1,8 +1,8 @@
 // Stand-in of the engine's camera texture, written for this project: the one camera films the
 // picture file that the setting ENGINE_WEBCAM_IMAGE names (a PNG, decoded with StbImageSharp when
-// Play starts the camera). With no setting the camera has no picture: it plays, 16 x 16 and black,
-// as the engine's does before its first frame. Pixels are kept as the engine keeps a texture's,
-// rows from the bottom up.
+// Play starts the camera). With no setting, or a file that is not a picture, the camera has no
+// picture: it plays, 16 x 16 and black, as the engine's does before its first frame. Pixels are
+// kept as the engine keeps a texture's, rows from the bottom up.
 using System;
 using System.IO;
 using StbImageSharp;
@@ -33,7 +33,14 @@ namespace UnityEngine
             playing = true;
             string file = Environment.GetEnvironmentVariable("ENGINE_WEBCAM_IMAGE");
             if (string.IsNullOrEmpty(file)) return;
-            ImageResult image = ImageResult.FromMemory(File.ReadAllBytes(file), ColorComponents.RedGreenBlueAlpha);
+            ImageResult image;
+            try { image = ImageResult.FromMemory(File.ReadAllBytes(file), ColorComponents.RedGreenBlueAlpha); }
+            catch (Exception e)
+            {
+                // As the engine does with a camera it cannot open: one error, and the blank picture.
+                Debug.LogError("Could not start the camera: " + file + ": " + e.Message);
+                return;
+            }
             width = image.Width;
             height = image.Height;
             pixels = new Color32[width * height];

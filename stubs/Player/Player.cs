@@ -65,12 +65,19 @@ public static class Player
             }
             case "drag":
             {
-                GameObject go = FindPath(words[1]);
-                if (go == null) return "no object at " + words[1] + "\n";
-                Input.QueueDrag(go, float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
+                // The last two words are DX and DY; the path, which may hold spaces, is the rest.
+                string path = string.Join(" ", words, 1, words.Length - 3);
+                GameObject go = FindPath(path);
+                if (go == null) return "no object at " + path + "\n";
+                Input.QueueDrag(go, float.Parse(words[words.Length - 2], CultureInfo.InvariantCulture), float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture));
                 RunQueued();
                 return "";
             }
+            case "wheel":
+                Input.SetAxis("Mouse ScrollWheel", float.Parse(words[1], CultureInfo.InvariantCulture));
+                Engine.Step();
+                Input.SetAxis("Mouse ScrollWheel", 0f);
+                return "";
             case "key": Input.QueueKey(Input.KeyByName(rest)); RunQueued(); return "";
             case "type": Input.QueueText(rest); RunQueued(); return "";
             case "scene": return SceneManager.GetActiveScene().name + "\n";
@@ -93,6 +100,7 @@ public static class Player
     /// <summary>A hierarchy path from a root object, e.g. TALLELOR.Scenes.Landing/Content/Preview/BtnLearnMore.</summary>
     public static GameObject FindPath(string path)
     {
+        if (path.EndsWith("]") || path.Contains("]/")) return FindIndexed(path);
         // An object that is there wins over one that a placeholder would make; of several with the
         // same path (two popups of one prefab), the last, which is drawn on top.
         GameObject there = Engine.SceneObjects().LastOrDefault(g => PathOf(g) == path);
@@ -107,6 +115,22 @@ public static class Player
             }
         }
         return null;
+    }
+
+    // A path with steps such as Category(Clone)[1]: the i-th of the same-named children, from 0.
+    static GameObject FindIndexed(string path)
+    {
+        Transform at = null;
+        foreach (string step in path.Split('/'))
+        {
+            int open = step.LastIndexOf('[');
+            int index = -1;
+            string name = open > 0 && step.EndsWith("]") && int.TryParse(step.Substring(open + 1, step.Length - open - 2), out index) ? step.Substring(0, open) : step;
+            var same = (at == null ? Engine.Roots().Select(g => g.transform) : at.Cast<Transform>()).Where(t => t.name == name).ToList();
+            at = index < 0 ? same.LastOrDefault() ?? at?.Find(name) : index < same.Count ? same[index] : null;
+            if (at == null) return null;
+        }
+        return at.gameObject;
     }
 
     static string PathOf(GameObject go)
