@@ -2,8 +2,8 @@
  * Holds the part viewer's shared state: the display state (cameras focus parts only in Parts),
  * whether a camera drag holds the mouse (isMouseBusy), and whether a pinch holds it, kept in the
  * "Is The Mouse Busy" preference that CamFocusObject and LookViaMouseClick read. Plays the part
- * animation by tweening AnimSliderPartDeux from a point to the end; while it plays, transitions
- * are disallowed.
+ * animation by tweening AnimSliderPartDeux from a point to the end. The slider marks where
+ * transitions are allowed and disallowed; no script here asks, so nothing is kept of it.
  */
 using UnityEngine;
 
@@ -19,8 +19,6 @@ public class StateManager : MonoBehaviour
     /// </summary>
     [SerializeField]
     private float animLength = 10f;
-
-    private bool areTransitionsAllowed = true;
 
     private void Awake()
     {
@@ -55,11 +53,9 @@ public class StateManager : MonoBehaviour
 
     public void AllowTransitions()
     {
-        areTransitionsAllowed = true;
     }
 
     public void DisallowTransitions()
     {
-        areTransitionsAllowed = false;
     }
 }

@@ -28,7 +28,6 @@ namespace UnityEngine
         public int cullingMask { get; set; } = -1;
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture { get; set; }
-        public Color backgroundColor { get; set; }
         float? aspectValue;
         public float aspect
         {
@@ -36,8 +35,6 @@ namespace UnityEngine
             set { aspectValue = value; }
         }
         public void ResetAspect() { aspectValue = null; }
-        public int pixelWidth { get { return (int)(rect.width * Screen.width); } }
-        public int pixelHeight { get { return (int)(rect.height * Screen.height); } }
 
         // Viewport (0..1) and camera-space helpers.
         Vector2 ScreenToViewport(Vector3 p)
@@ -114,7 +111,6 @@ namespace UnityEngine
     public partial class SkinnedMeshRenderer : Renderer
     {
         readonly Dictionary<int, float> blendShapes = new Dictionary<int, float>();
-        public Mesh sharedMesh { get; set; }
         public float GetBlendShapeWeight(int index) { return blendShapes.TryGetValue(index, out float w) ? w : 0f; }
         public void SetBlendShapeWeight(int index, float value) { blendShapes[index] = value; }
     }
@@ -127,7 +123,6 @@ namespace UnityEngine
     {
         bool enabledValue = true;
         public bool enabled { get { return enabledValue; } set { enabledValue = value; } }
-        public bool isTrigger { get; set; }
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
         public PhysicMaterial material { get; set; }
     }
@@ -140,18 +135,12 @@ namespace UnityEngine
     public partial class Animator : Behaviour
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly HashSet<string> triggers = new HashSet<string>();
         public float speed { get; set; } = 1f;
         public void SetFloat(string name, float value) { floats[name] = value; }
         public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
-        public void SetBool(string name, bool value) { floats[name] = value ? 1 : 0; }
-        public bool GetBool(string name) { return GetFloat(name) != 0; }
-        public void SetTrigger(string name) { triggers.Add(name); }
-        public void ResetTrigger(string name) { triggers.Remove(name); }
-        public bool IsTriggerSet(string name) { return triggers.Contains(name); }
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0) { currentState = stateName; }
-        public string currentState { get; private set; }
-        public void Rebind() { }
+        // The stand-in's animators have no states to move between.
+        public void SetTrigger(string name) { }
+        public void Play(string stateName, int layer = -1, float normalizedTime = 0) { }
     }
 
     public partial class AudioClip : Object
@@ -160,7 +149,6 @@ namespace UnityEngine
         public int samples { get; internal set; }
         public int channels { get; internal set; } = 1;
         public int frequency { get; internal set; } = 44100;
-        public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
         float[] data = new float[0];
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
@@ -176,10 +164,7 @@ namespace UnityEngine
             Array.Copy(data, offsetSamples * channels, samplesData, 0, Math.Min(samplesData.Length, data.Length - offsetSamples * channels));
             return true;
         }
-        public bool LoadAudioData() { return true; }
-        public bool UnloadAudioData() { return true; }
     }
-    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
     public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
 
     /// <summary>Plays nothing, but keeps its state: clip, time (advanced by the frames while playing), volume, isPlaying.</summary>
@@ -193,7 +178,6 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public bool mute { get; set; }
         public bool isPlaying
         {
             get
@@ -216,16 +200,12 @@ namespace UnityEngine
         public void Play() { timeValue = playing ? 0 : timeValue; startedAt = Time.unscaledTime; playing = true; }
         public void Stop() { playing = false; timeValue = 0; }
         public void Pause() { timeValue = time; playing = false; }
-        public void UnPause() { startedAt = Time.unscaledTime; playing = true; }
-        public void PlayOneShot(AudioClip c, float volumeScale = 1f) { }
     }
-    public partial class Light : Behaviour { public float intensity { get; set; } = 1; public Color color { get; set; } = Color.white; }
 
     public partial class ParticleSystem : Component
     {
         bool playing = true;
         public bool isPlaying { get { return playing; } }
-        public bool isStopped { get { return !playing; } }
         public void Play(bool withChildren = true) { playing = true; }
         public void Stop(bool withChildren = true) { playing = false; }
         public void Pause(bool withChildren = true) { playing = false; }
@@ -235,9 +215,8 @@ namespace UnityEngine
         public EmissionModule emission { get { return new EmissionModule(this); } }
         public NoiseModule noise { get { return new NoiseModule(this); } }
         public ShapeModule shape { get { return new ShapeModule(this); } }
-        internal float gravityModifierValue, simulationSpeedValue = 1f, rateValue = 10f, noiseStrength = 1f, shapeRadius = 1f, startSpeedValue = 5f, startLifetimeValue = 5f;
+        internal float gravityModifierValue, simulationSpeedValue = 1f, rateValue = 10f, shapeRadius = 1f;
         internal bool emissionEnabled = true, noiseEnabled;
-        internal Color startColorValue = Color.white;
         internal Vector3 shapeScale = Vector3.one, shapePosition;
 
         public struct MainModule
@@ -245,9 +224,6 @@ namespace UnityEngine
             readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
             public float simulationSpeed { get { return ps.simulationSpeedValue; } set { ps.simulationSpeedValue = value; } }
-            public MinMaxCurve startSpeed { get { return ps.startSpeedValue; } set { ps.startSpeedValue = value.constant; } }
-            public MinMaxCurve startLifetime { get { return ps.startLifetimeValue; } set { ps.startLifetimeValue = value.constant; } }
-            public MinMaxGradient startColor { get { return ps.startColorValue; } set { ps.startColorValue = value.color; } }
             public MinMaxCurve gravityModifier { get { return ps.gravityModifierValue; } set { ps.gravityModifierValue = value.constant; } }
         }
         public struct EmissionModule
@@ -256,15 +232,12 @@ namespace UnityEngine
             internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
             public bool enabled { get { return ps.emissionEnabled; } set { ps.emissionEnabled = value; } }
             public MinMaxCurve rateOverTime { get { return ps.rateValue; } set { ps.rateValue = value.constant; } }
-            public float rateOverTimeMultiplier { get { return ps.rateValue; } set { ps.rateValue = value; } }
         }
         public struct NoiseModule
         {
             readonly ParticleSystem ps;
             internal NoiseModule(ParticleSystem ps) { this.ps = ps; }
             public bool enabled { get { return ps.noiseEnabled; } set { ps.noiseEnabled = value; } }
-            public MinMaxCurve strength { get { return ps.noiseStrength; } set { ps.noiseStrength = value.constant; } }
-            public float strengthMultiplier { get { return ps.noiseStrength; } set { ps.noiseStrength = value; } }
         }
         public struct ShapeModule
         {
@@ -279,12 +252,6 @@ namespace UnityEngine
             public float constant { get; set; }
             public MinMaxCurve(float constant) { this.constant = constant; }
             public static implicit operator MinMaxCurve(float v) { return new MinMaxCurve(v); }
-        }
-        public struct MinMaxGradient
-        {
-            public Color color { get; set; }
-            public MinMaxGradient(Color color) { this.color = color; }
-            public static implicit operator MinMaxGradient(Color c) { return new MinMaxGradient(c); }
         }
     }
 
@@ -340,7 +307,6 @@ namespace UnityEngine
     public partial class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
-        public float frameRate { get; set; } = 30f;
         /// <summary>Poses the object as the clip does at the time; the stand-in's clips are blank, so nothing changes.</summary>
         public void SampleAnimation(GameObject go, float time) { }
     }

@@ -14,9 +14,7 @@ namespace UnityEngine
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static bool isEditor { get { return false; } }
         public static bool isMobilePlatform { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static string version { get { return "1.0"; } }
@@ -47,17 +45,11 @@ namespace UnityEngine
                 return path;
             }
         }
-        public static string temporaryCachePath { get { return Path.GetTempPath(); } }
 
         public static void OpenURL(string url)
         {
             openedUrls.Add(url);
             Console.WriteLine("[OpenURL] " + url);
-        }
-        public static void Quit()
-        {
-            quitting?.Invoke();
-            Console.WriteLine("[Application] quit");
         }
     }
 
@@ -70,10 +62,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float fixedTime { get { return time; } }
         public static int frameCount { get; private set; }
         public static float timeScale { get { return scale; } set { scale = Math.Max(0, value); } }
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
@@ -103,18 +91,15 @@ namespace UnityEngine
         static int w = 1920, h = 1080;
         public static int width { get { return w; } }
         public static int height { get { return h; } }
-        public static float dpi { get { return 96f; } }
         public static Rect safeArea { get { return new Rect(0, 0, w, h); } }
         public static void SetResolution(int width, int height, bool fullscreen) { w = width; h = height; }
     }
 
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
     public static class Debug
     {
         /// <summary>Every line logged, for a reader of the run (the player prints them too).</summary>
         public static readonly List<string> lines = new List<string>();
-        public static bool isDebugBuild { get { return true; } }
         static void Write(string prefix, object message)
         {
             string line = prefix + (message == null ? "Null" : message.ToString());
@@ -146,7 +131,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { values[key] = value; }
         public static void SetFloat(string key, float value) { values[key] = value; }
         public static void SetString(string key, string value) { values[key] = value; }
-        public static void Save() { }
     }
 
     /// <summary>Hands on to System.Text.Json with public fields, as the engine's serializer reads them.</summary>
@@ -244,7 +228,6 @@ namespace UnityEngine
         }
 
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
-        public static void UnloadAsset(Object asset) { }
         public static AsyncOperation UnloadUnusedAssets()
         {
             var op = new AsyncOperation();
@@ -282,7 +265,6 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public int renderQueue { get; set; } = 2000;
         public void SetColor(string name, Color value) { props[name] = value; }
         public Color GetColor(string name) { return props.TryGetValue(name, out object v) ? (Color)v : Color.white; }
         public void SetFloat(string name, float value) { props[name] = value; }
@@ -300,7 +282,6 @@ namespace UnityEngine
     }
     public partial class Mesh : Object
     {
-        public Vector3[] vertices { get; set; } = new Vector3[0];
         public Bounds bounds { get; set; }
     }
     public partial class PhysicMaterial : Object { }

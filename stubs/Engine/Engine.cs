@@ -549,7 +549,6 @@ namespace UnityEngine
         internal bool finished;
         public virtual bool isDone { get { return finished; } }
         public virtual float progress { get { return finished ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Complete()

@@ -13,9 +13,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Input
@@ -129,8 +127,6 @@ namespace UnityEngine
         public int value { get { return mask; } set { mask = value; } }
         public static implicit operator int(LayerMask m) { return m.mask; }
         public static implicit operator LayerMask(int i) { return new LayerMask { mask = i }; }
-        public static int NameToLayer(string name) { return name == "Default" ? 0 : name == "UI" ? 5 : -1; }
-        public static int GetMask(params string[] names) { return names.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | (1 << l)); }
     }
 
     public struct RaycastHit
@@ -145,15 +141,12 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
         public static bool autoSimulation { get; set; } = true;
         public static bool autoSyncTransforms { get; set; }
-        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         /// <summary>What is under the finger: the object a tap or drag names.</summary>
         public static GameObject underFinger;
 
         public static void Simulate(float step) { }
-        public static void SyncTransforms() { }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {

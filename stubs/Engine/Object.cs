@@ -16,8 +16,6 @@ namespace UnityEngine
         readonly int instanceId = nextId++;
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return instanceId; }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
         public static implicit operator bool(Object o) { return !IsNull(o); }
@@ -32,7 +30,6 @@ namespace UnityEngine
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public static void Destroy(Object obj, float t = 0f) { Engine.Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -57,7 +54,6 @@ namespace UnityEngine
         }
     }
 
-    public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
 
     public sealed partial class GameObject : Object
     {
@@ -95,7 +91,6 @@ namespace UnityEngine
         {
             get { return !isAsset && !destroyed && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
-        public bool isStatic { get; set; }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public bool CompareTag(string t) { return tag == t; }
@@ -226,11 +221,9 @@ namespace UnityEngine
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public void StopAllCoroutines() { foreach (var c in coroutines) c.stopped = true; }
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time, -1); }
         public void CancelInvoke() { Engine.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public partial class Transform : Component, IEnumerable
@@ -305,7 +298,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string path) { return Find(path); }
 
         public Vector3 localPosition { get { return localPositionValue; } set { localPositionValue = value; } }
         public Quaternion localRotation { get { return localRotationValue; } set { localRotationValue = value; } }
@@ -343,7 +335,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScaleValue.x), Div(v.y, localScaleValue.y), Div(v.z, localScaleValue.z));
         }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
         {
@@ -362,12 +353,6 @@ namespace UnityEngine
             Quaternion q = Quaternion.AngleAxis(angle, axis);
             if (relativeTo == Space.Self) localRotationValue = localRotationValue * q;
             else rotation = q * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
         }
         public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 worldPosition)
@@ -390,7 +375,6 @@ namespace UnityEngine
             get { return new Vector2(localPosition.x, localPosition.y); }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
-        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
         public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
         public Vector2 offsetMin
         {

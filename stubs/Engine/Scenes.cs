@@ -13,11 +13,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return sceneName; } }
         public int buildIndex { get { return index; } }
         public bool isLoaded { get { return sceneName != null; } }
-        public bool IsValid() { return sceneName != null; }
-        public GameObject[] GetRootGameObjects()
-        {
-            return Engine.Roots().Where(r => !r.dontDestroyOnLoad).ToArray();
-        }
     }
 
     public enum LoadSceneMode { Single = 0, Additive = 1 }
@@ -33,7 +28,6 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
 
-        public static int sceneCount { get { return active.isLoaded ? 1 : 0; } }
         public static Scene GetActiveScene() { return active; }
         public static Scene GetSceneAt(int index) { return active; }
 

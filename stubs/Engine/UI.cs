@@ -9,17 +9,13 @@ namespace UnityEngine
     public partial class Canvas : Behaviour
     {
         public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
-        public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
-        public float planeDistance { get; set; } = 100f;
-        public float scaleFactor { get; set; } = 1f;
     }
 
     public partial class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
@@ -29,28 +25,20 @@ namespace UnityEngine.UI
     {
         public virtual Color color { get; set; } = Color.white;
         public virtual Material material { get; set; }
-        public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return (RectTransform)gameObject.AddComponent(typeof(RectTransform)); } }
-        public void SetAllDirty() { }
     }
     public abstract partial class MaskableGraphic : Graphic { }
 
     public partial class Image : MaskableGraphic
     {
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get { return sprite; } set { sprite = value; } }
         public float fillAmount { get; set; } = 1f;
         public Type type { get; set; }
-        public bool preserveAspect { get; set; }
-        public FillMethod fillMethod { get; set; }
-        public void SetNativeSize() { }
         public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
     }
     public partial class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
-        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
     }
     public partial class Text : MaskableGraphic
     {
@@ -76,8 +64,6 @@ namespace UnityEngine.UI
     public partial class AspectRatioFitter : Behaviour
     {
         public float aspectRatio { get; set; } = 1f;
-        public AspectMode aspectMode { get; set; }
-        public enum AspectMode { None = 0, WidthControlsHeight = 1, HeightControlsWidth = 2, FitInParent = 3, EnvelopeParent = 4 }
     }
 }
 
@@ -91,8 +77,6 @@ namespace TMPro
         public virtual string text { get { return textValue; } set { textValue = value ?? ""; } }
         public float fontSize { get; set; } = 36f;
         public bool enableWordWrapping { get; set; } = true;
-        public float preferredHeight { get { return textBounds.size.y; } }
-        public float preferredWidth { get { return textBounds.size.x; } }
         /// <summary>An estimate: a line of fontSize * 1.2 per text line (lines wrap at the rect's width), half a font size per character.</summary>
         public Bounds textBounds
         {
@@ -123,6 +107,5 @@ namespace TMPro
         public string text { get; set; } = "";
         public int characterLimit { get; set; }
         public TouchScreenKeyboardType keyboardType { get; set; }
-        public void ActivateInputField() { }
     }
 }
