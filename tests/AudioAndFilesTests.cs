@@ -89,6 +89,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Bundle_IsMadeAndReadWhileOthersReadItsFiles()
+        {
+            string root = TempFolder();
+            string input = Path.Combine(root, "Pack");
+            Directory.CreateDirectory(input);
+            string picture = Path.Combine(input, "pic.png");
+            File.WriteAllBytes(picture, PngHeader(4, 4));
+            string bundleFile = Path.Combine(root, "pack.bin");
+
+            using (FileStream viewer = new FileStream(picture, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Bundle.Create(input, bundleFile);
+            using (FileStream otherReader = new FileStream(bundleFile, FileMode.Open, FileAccess.Read, FileShare.Read))
+                Assert.Equal(PngHeader(4, 4), new Bundle.Reader(bundleFile).GetAsset("Pack/pic.png"));
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
         public void Downloader_GetsAndSavesAnAsset_AndReportsAMissingOne()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -140,6 +157,25 @@ namespace Tests
                 Engine.Step();
                 Assert.Null(GameObject.Find("Lorvora.Assets.Downloader"));
             }
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
+        public void Downloader_ReportsASaveThatCannotConnect_AndGoesOnWithTheQueue()
+        {
+            string root = TempFolder();
+            string asset = Path.Combine(root, "asset.bin");
+            File.WriteAllBytes(asset, new byte[] { 1, 2, 3 });
+            Engine.Reset();
+            string failure = null;
+            byte[] received = null;
+
+            Downloader.SaveAsset(new Uri(Path.Combine(root, "gone.bin")).AbsoluteUri, Path.Combine(root, "saved.bin"), r => failure = "saved", null, r => failure = r.error);
+            Downloader.GetAsset(new Uri(asset).AbsoluteUri, r => received = r.bytes, null, null);
+            Engine.Frames(10);
+
+            Assert.Equal("Cannot connect to destination host", failure);
+            Assert.Equal(new byte[] { 1, 2, 3 }, received);
             Directory.Delete(root, true);
         }
 

@@ -123,19 +123,20 @@ namespace Lorvora
                 {
                     pos += 4;
                     int chunkSize = wav[pos] + wav[pos + 1] * 256 + wav[pos + 2] * 65536 + wav[pos + 3] * 16777216;
-                    pos += 4 + chunkSize;
+                    pos += 4 + chunkSize + chunkSize % 2;   // a chunk of odd size is padded to an even one
                 }
+                int dataSize = bytesToInt(wav, pos + 4);
                 pos += 8;
 
                 // Pos is now positioned to start of actual sound data.
-                totalSampleCount = (wav.Length - pos) / 2;    // 2 bytes per sample (16 bit sound mono)
+                totalSampleCount = Math.Min(dataSize, wav.Length - pos) / 2;    // 2 bytes per sample (16 bit sound mono)
                 sampleCount = totalSampleCount;
                 if (channelCount == 2) sampleCount /= 2; // 4 bytes per sample (16 bit stereo)
 
                 samples = new float[totalSampleCount];
 
                 int i = 0;
-                while (pos < wav.Length)
+                while (i < totalSampleCount)
                 {
                     samples[i] = bytesToFloat(wav[pos], wav[pos + 1]);
                     pos += 2;

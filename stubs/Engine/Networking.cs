@@ -3,7 +3,8 @@
 // so the frame loop keeps running meanwhile); file:// URLs and plain paths read the file at once.
 // Failures read as the engine's do: an answer other than a success gives "HTTP/1.1 404 Not Found"
 // and the like (its body still goes to the download handler), a missing file or a host that does
-// not answer gives "Cannot connect to destination host", Abort gives "Request aborted".
+// not answer gives "Cannot connect to destination host", Abort gives "Request aborted". The download
+// handler is done once a whole answer has come; after a failure to connect or an abort it never is.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -18,7 +19,7 @@ namespace UnityEngine.Networking
         readonly string url;
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         long received, expected;
-        volatile bool done;
+        volatile bool done, answered;
         string failure;
 
         public UnityWebRequest(string url) { this.url = url; }
@@ -59,6 +60,7 @@ namespace UnityEngine.Networking
             try
             {
                 byte[] bytes = File.ReadAllBytes(path);
+                answered = true;
                 Deliver(bytes, bytes.Length);
             }
             catch (IOException) { result = "Cannot connect to destination host"; }
@@ -74,6 +76,7 @@ namespace UnityEngine.Networking
                 using (var request = new HttpRequestMessage(new HttpMethod(method), uri))
                 using (HttpResponseMessage response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
                 {
+                    answered = true;
                     Interlocked.Exchange(ref expected, response.Content.Headers.ContentLength ?? 0);
                     using (Stream stream = await response.Content.ReadAsStreamAsync(cancel.Token))
                     {
@@ -100,7 +103,7 @@ namespace UnityEngine.Networking
         void Finish(string result)
         {
             failure = result;
-            downloadHandler?.Complete(cancel.IsCancellationRequested);
+            downloadHandler?.Complete(cancel.IsCancellationRequested || !answered);
             done = true;
         }
 
@@ -125,7 +128,7 @@ namespace UnityEngine.Networking
         public bool isDone { get { return finished; } }
         public byte[] data { get { return buffer.ToArray(); } }
         internal virtual void Receive(byte[] bytes, int count) { buffer.Write(bytes, 0, count); }
-        internal virtual void Complete(bool aborted) { finished = true; }
+        internal virtual void Complete(bool aborted) { finished = !aborted; }
     }
 
     /// <summary>Writes the answer to a file as it comes (the file is made with its first bytes).</summary>

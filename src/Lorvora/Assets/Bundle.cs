@@ -39,7 +39,7 @@ namespace Lorvora.Assets
 
                 for (int inputFileIndex = 0; inputFileIndex < assets.Count; inputFileIndex++)
 				{
-					using (FileStream fs2 = File.Open(assets[inputFileIndex], FileMode.Open))
+					using (FileStream fs2 = File.Open(assets[inputFileIndex], FileMode.Open, FileAccess.Read, FileShare.Read))
 					{
                         string relativePath = (outputPath + assets[inputFileIndex].Substring(relativePathOffset)).Replace(Path.DirectorySeparatorChar, '\\');
                         Console.WriteLine(assets[inputFileIndex] + " is " + fs2.Length.ToString() + " bytes in length. Relative path " + relativePath);
@@ -140,7 +140,7 @@ namespace Lorvora.Assets
 			{
 				bundlePath = path;
 
-                using (FileStream fs = File.Open(bundlePath, FileMode.Open))
+                using (FileStream fs = File.Open(bundlePath, FileMode.Open, FileAccess.Read, FileShare.Read))
 				{
                     long offset = 0;
 
@@ -173,7 +173,7 @@ namespace Lorvora.Assets
             /** Loads an asset into memory as a byte array */
 			public byte[] GetAsset(string fileName)
 			{
-                using (FileStream fs = File.Open(bundlePath, FileMode.Open))
+                using (FileStream fs = File.Open(bundlePath, FileMode.Open, FileAccess.Read, FileShare.Read))
 				{
 					Meta.Asset asset = null;
 					assets.TryGetValue(fileName.Replace("/", "\\"), out asset);

@@ -56,7 +56,7 @@ namespace Lorvora.Assets
 
 		void AddRequest(AssetRequest request, bool bPrioritize = false)
 		{
-			if (assetRequests.Count > 1)
+			if (assetRequests.Count > 0)
 			{
 				if (bPrioritize)
 					assetRequests.Insert(0, request);
@@ -201,7 +201,7 @@ namespace Lorvora.Assets
 					
 					www.SendWebRequest();
 					
-					while (downloadHandler.isDone == false)
+					while (www.isDone == false)
 					{
 						yield return null;
 						timeout += UnityEngine.Time.deltaTime;
