@@ -42,22 +42,22 @@ public class CamActivationHandler : MonoBehaviour
     {
         // The collider is recorded after this call, because the inner ActivateCam re-enables the
         // previously focused collider through DeactivateActiveCam.
-        ActivateCam(focusObj.CameraTarget);
+        if (!ActivateCam(focusObj.CameraTarget)) return;
         focusedCollider = focusObj.TargetCollider;
         if (focusedCollider != null) focusedCollider.enabled = false;
     }
 
     public void ActivateCam(TwoPostZoomZone focusObj)
     {
-        ActivateCam(focusObj.transform);
+        if (!ActivateCam(focusObj.transform)) return;
         focusedCollider = focusObj.GetComponent<Collider>();
         if (focusedCollider != null) focusedCollider.enabled = false;
     }
 
-    public void ActivateCam(Transform newTarget)
+    public bool ActivateCam(Transform newTarget)
     {
-        // Returning here changes nothing, so any earlier focus stays as it was.
-        if (StateManager.instance != null && StateManager.instance.currentState != DisplayState.Parts) return;
+        // Returning false here changes nothing, so any earlier focus and its collider stay as they were.
+        if (StateManager.instance != null && StateManager.instance.currentState != DisplayState.Parts) return false;
 
         //if cam is already active, turn it off first
 
@@ -87,6 +87,7 @@ public class CamActivationHandler : MonoBehaviour
 
         if (ButtonStateManager.instance != null) ButtonStateManager.instance.SetCamResetActive(true);
         if (TwoPostUIManager.instance != null) TwoPostUIManager.instance.SetResetVisibility(true);
+        return true;
     }
 
     public void CancelPart()
