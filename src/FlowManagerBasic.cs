@@ -81,7 +81,8 @@ public class FlowManagerBasic : MonoBehaviour
         }
         for (int i = 0; i < extraMains.Length; i++)
         {
-            extraMains[i].simulationSpeed = worldSpeed;
+            if (extraParticles[i] != null)
+                extraMains[i].simulationSpeed = worldSpeed;
         }
 
         anim.SetFloat("speedParam", worldSpeed);
