@@ -191,6 +191,8 @@ public class TwoPostAnimHandler : MonoBehaviour
         state = newState;
 
         iTween.Stop();
+        // stopping the tweens ends a pause too
+        isPumpStopped = false;
         pistonAnimator.SetFloat(pistonString, 0f);
 
 
