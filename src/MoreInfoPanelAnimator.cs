@@ -46,6 +46,8 @@ public class MoreInfoPanelAnimator : MonoBehaviour
             hiddenPositions[i] = objects[i].position + (Vector3.up * Screen.height * 0.5f);
         }
         bgStartAlpha = bgs[0].color.a;
+        bgStartColor = bgs[0].material.GetColor("_Color");
+        bgStartSize = bgs[0].material.GetFloat("_Size");
 
         bgStartPositions = new Vector3[bgs.Length];
         bgHiddenPositions = new Vector3[bgs.Length];
