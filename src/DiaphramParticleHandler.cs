@@ -261,6 +261,8 @@ public class DiaphramParticleHandler : MonoBehaviour
 
     public void StartAirflowLineToClump()
     {
+        forceUpdateAirflowLine = true;
+
         iTween.ValueTo(gameObject, iTween.Hash("from", prevAirlinePercent, "to", 1f, "time", .25f, "delay", 0, "easetype", iTween.EaseType.easeInOutQuad, "onupdate", "UpdateAirflowLine",
             "oncomplete", "DisableAirflowForceUpdate"));
     }
