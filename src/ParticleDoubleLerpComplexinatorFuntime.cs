@@ -135,6 +135,7 @@ public class ParticleDoubleLerpComplexinatorFuntime : MonoBehaviour
             shape.scale = Vector3.Lerp(emitterScaleMin, emitterScaleMax, flowPercent);
 
             emitter.rateOverTime = Mathf.Lerp(minEmission, maxEmission, flowPercent);
+            main.simulationSpeed = totalWorldSpeed;
 
             c = mat.GetColor(colorValueName);
             c.a = hidePercent * flowAlphaMult;
