@@ -171,6 +171,7 @@ public class PartFunctionality : MonoBehaviour
         if (prevClickCamFocus != null)
         {
             prevClickCamFocus.UndoHighlight();
+            prevClickCamFocus = null;
 
             InfoPanelAnimator.instance.MoveObjectsOut();
         }
