@@ -41,23 +41,25 @@ public class CamActivationHandler : MonoBehaviour
     public void ActivateCam(CamFocusObject focusObj)
     {
         // The collider is recorded after this call, because the inner ActivateCam re-enables the
-        // previously focused collider through DeactivateActiveCam.
-        if (!ActivateCam(focusObj.CameraTarget)) return;
+        // previously focused collider through DeactivateActiveCam. Where it refuses, the colliders stay.
+        if (StateManager.instance != null && StateManager.instance.currentState != DisplayState.Parts) return;
+        ActivateCam(focusObj.CameraTarget);
         focusedCollider = focusObj.TargetCollider;
         if (focusedCollider != null) focusedCollider.enabled = false;
     }
 
     public void ActivateCam(TwoPostZoomZone focusObj)
     {
-        if (!ActivateCam(focusObj.transform)) return;
+        if (StateManager.instance != null && StateManager.instance.currentState != DisplayState.Parts) return;
+        ActivateCam(focusObj.transform);
         focusedCollider = focusObj.GetComponent<Collider>();
         if (focusedCollider != null) focusedCollider.enabled = false;
     }
 
-    public bool ActivateCam(Transform newTarget)
+    public void ActivateCam(Transform newTarget)
     {
-        // Returning false here changes nothing, so any earlier focus and its collider stay as they were.
-        if (StateManager.instance != null && StateManager.instance.currentState != DisplayState.Parts) return false;
+        // Returning here changes nothing, so any earlier focus stays as it was.
+        if (StateManager.instance != null && StateManager.instance.currentState != DisplayState.Parts) return;
 
         //if cam is already active, turn it off first
 
@@ -87,7 +89,6 @@ public class CamActivationHandler : MonoBehaviour
 
         if (ButtonStateManager.instance != null) ButtonStateManager.instance.SetCamResetActive(true);
         if (TwoPostUIManager.instance != null) TwoPostUIManager.instance.SetResetVisibility(true);
-        return true;
     }
 
     public void CancelPart()
