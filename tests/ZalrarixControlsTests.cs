@@ -96,6 +96,17 @@ namespace Tests
         }
 
         [Fact]
+        public void Scrollpane_LoopingWithNoChildrenYetTakesItsDragSettings()
+        {
+            Start();
+            var pane = new GameObject("List").AddComponent<Zalrarix.UI.Scrollpane>();
+            // On a task of its own, so that a hang fails the test instead of stopping the run.
+            var settings = System.Threading.Tasks.Task.Run(() => { pane.EnableDrag(false); pane.SetLengthAndWindowSize(2000, 1000, true); });
+            Assert.True(settings.Wait(5000));
+            Assert.True(pane.GetEnableDrag());
+        }
+
+        [Fact]
         public void Swiper_QuickSwipeOnATargetCallsBackWithTheDirection()
         {
             Start();

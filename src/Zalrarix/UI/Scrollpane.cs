@@ -1027,7 +1027,7 @@ public class Scrollpane : MonoBehaviour
 
 	private int GetValidatedIndex(int value)
 	{
-		if(loop == true)
+		if(loop == true && children.Length > 0)
 		{
 			while(value < 0)
 			{
