@@ -33,6 +33,23 @@ namespace Tests
 
         static Touch Finger(int id, float x) { return new Touch { fingerId = id, position = new Vector2(x, 540), phase = TouchPhase.Moved }; }
 
+        // Drags on target by (dx, dy) px over the given frames and returns how far the first frame
+        // after the release carries the value read; then lets the coasting end. That frame moves
+        // at the mean of the last three: two drag frames and the release frame, which moves 0.
+        static float Coast(GameObject target, System.Func<float> read, float dx, float dy, int steps)
+        {
+            Input.QueueDrag(target, dx, dy, steps);
+            Engine.Frames(steps + 2);
+            float atRelease = read();
+            Engine.Step();
+            float coast = read() - atRelease;
+            RunQueued();
+            Engine.Frames(300);
+            return coast;
+        }
+
+        static float Turn(float degrees) { return (degrees % 360 + 540) % 360 - 180; }
+
         [Fact]
         public void Rotator3D_DragOnAPartTurnsTheModelAndAPinchZoomsWithinTheLimits()
         {
@@ -93,6 +110,35 @@ namespace Tests
             Engine.Step();
             Assert.Equal(2f, cylinder.GetZoom(false));
             Assert.Equal(2f, Vector3.Distance(cam.transform.position, Vector3.zero), 3);
+        }
+
+        [Fact]
+        public void Rotator3DAndCylinder3D_CoastAtTheSpeedOfTheLastDragFrames_AlsoWithNoTargetFrameRate()
+        {
+            // 80 px a frame turn 20 degrees a frame, 40 px 10; the second, shorter drag comes with
+            // the frame rate left to the device. The coast starts at 2/3 of that (see Coast).
+            Camera cam = Start();
+            GameObject part = new GameObject("Part", typeof(BoxCollider));
+            var rotator = new GameObject("Rotator").AddComponent<Zalrarix.Rotator3D>();
+            rotator.cam = cam;
+            rotator.rotationTarget = Zalrarix.Rotator3D.RotationTarget.Object;
+            rotator.Init();
+            rotator.SetPointerTargets(new[] { part.AddComponent<Button>() });
+            System.Func<float> yaw = () => rotator.transform.eulerAngles.y;
+            Assert.Equal(-20f * 2 / 3, Turn(Coast(part, yaw, 400, 0, 5)), 1);
+            Application.targetFrameRate = -1;
+            Assert.Equal(-10f * 2 / 3, Turn(Coast(part, yaw, 120, 0, 3)), 1);
+
+            cam = Start();
+            cam.transform.position = new Vector3(0, 0, -4);
+            var cylinder = new GameObject("Cylinder").AddComponent<Zalrarix.Cylinder3D>();
+            cylinder.Init(cam, Vector3.zero);
+            part = new GameObject("Part", typeof(BoxCollider));
+            cylinder.SetPointerTargets(new[] { part.AddComponent<Button>() });
+            yaw = () => cam.transform.eulerAngles.y;
+            Assert.Equal(20f * 2 / 3, Turn(Coast(part, yaw, 400, 0, 5)), 1);
+            Application.targetFrameRate = -1;
+            Assert.Equal(10f * 2 / 3, Turn(Coast(part, yaw, 120, 0, 3)), 1);
         }
 
         [Fact]

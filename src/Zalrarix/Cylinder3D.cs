@@ -337,10 +337,11 @@ namespace Zalrarix
 				// slot, so the buffer holds the last three deltas.
 				int newVelIndex = panDistancesIndex;
 				panDistancesIndex++;
-				if (panDistancesIndex >= panDistances.Length)
+				if (panDistancesIndex > panDistances.Length)
 				{
-					panDistancesIndex = panDistances.Length - 1;
-					for (int i = 0; i < panDistancesIndex; i++)
+					panDistancesIndex = panDistances.Length;
+					newVelIndex = panDistances.Length - 1;
+					for (int i = 0; i < newVelIndex; i++)
 					{
 						panDistances[i] = panDistances[i + 1];
 					}
@@ -350,14 +351,14 @@ namespace Zalrarix
 			{
 				//take the panDistances and perform release velocity
 				Vector2 releaseDistance = new Vector2();
-				// On release after an unlocked drag, the stored deltas from panDistancesIndex down
-				// to 0 are summed and divided by panDistancesIndex when it is positive.
+				// On release after an unlocked drag, the deltas in slots 0 to panDistancesIndex - 1
+				// are summed and divided by their count, panDistancesIndex, when it is positive.
 				int divCount = panDistancesIndex;
 				if (divCount < 0)
 				{
 					divCount = 0;
 				}
-				for (int i = divCount; i >= 0; i--)
+				for (int i = divCount - 1; i >= 0; i--)
 				{
 					releaseDistance += panDistances[i];
 				}
@@ -365,9 +366,10 @@ namespace Zalrarix
 				{
 					releaseDistance /= divCount;
 				}
-				// Scaling by the target frame rate turns a per-frame delta into a per-second
-				// velocity, which is multiplied by deltaTime again below.
-				panVelocity = releaseDistance * Application.targetFrameRate;
+				// Scaling by the target frame rate, or the frame rate itself when none is set,
+				// turns a per-frame delta into a per-second velocity, which is multiplied by
+				// deltaTime again below.
+				panVelocity = releaseDistance * (Application.targetFrameRate > 0 ? Application.targetFrameRate : 1f / Time.unscaledDeltaTime);
 				panVelocity *= panVelocityReleaseScale;
 				isDragLocked = true;
 				panDistancesIndex = 0;

@@ -283,9 +283,10 @@ namespace Zalrarix {
                 int panDistancesIndex_Local = panDistancesIndex;
                 panDistancesIndex++;
 
-                if(panDistancesIndex >= panDistances.Length) {
-                    panDistancesIndex = panDistances.Length - 1;
-                    for(int i = 0; i < panDistancesIndex; ++i) {
+                if(panDistancesIndex > panDistances.Length) {
+                    panDistancesIndex = panDistances.Length;
+                    panDistancesIndex_Local = panDistances.Length - 1;
+                    for(int i = 0; i < panDistancesIndex_Local; ++i) {
                         panDistances[i] = panDistances[i + 1];
                     }
                 }
@@ -302,13 +303,13 @@ namespace Zalrarix {
                         if(panDistancesIndex_Local < 0) {
                             panDistancesIndex_Local = 0;
                         }
-                        for(int i = panDistancesIndex_Local; i >= 0; --i) {
+                        for(int i = panDistancesIndex_Local - 1; i >= 0; --i) {
                             panVelocity_Local += panDistances[i];
                         }
                         if(panDistancesIndex_Local > 0) {
                             panVelocity_Local /= (float)panDistancesIndex_Local;
                         }
-                        panVelocity = panVelocity_Local * (float)Application.targetFrameRate;
+                        panVelocity = panVelocity_Local * (Application.targetFrameRate > 0 ? (float)Application.targetFrameRate : 1f / Time.unscaledDeltaTime);
                         isDragLocked = true;
 
                         panDistancesIndex = 0;
