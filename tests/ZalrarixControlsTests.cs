@@ -142,6 +142,25 @@ namespace Tests
         }
 
         [Fact]
+        public void Scrollpane_CoastsAtTheSpeedOfTheLastDragFrames_AlsoWithNoTargetFrameRate()
+        {
+            Camera cam = Start();
+            Transform content = new GameObject("Content").transform;
+            var pane = new GameObject("List").AddComponent<Zalrarix.UI.Scrollpane>();
+            pane.Init(Zalrarix.UI.Scrollpane.Axis.Vertical, 1000, new[] { content }, false, true, 0, cam);
+            pane.SetLength(20000, true);
+            GameObject area = new GameObject("Area", typeof(BoxCollider));
+            pane.SetPointerTargets(new[] { area.AddComponent<Button>() });
+
+            // 120 px a frame move the content 240 units a frame, 60 px 120 units; the coast starts
+            // at 2/3 of that (see Coast).
+            System.Func<float> y = () => content.localPosition.y;
+            Assert.Equal(240f * 2 / 3, Coast(area, y, 0, 600, 5), 1);
+            Application.targetFrameRate = -1;
+            Assert.Equal(120f * 2 / 3, Coast(area, y, 0, 180, 3), 1);
+        }
+
+        [Fact]
         public void Scrollpane_LoopingWithNoChildrenYetTakesItsDragSettings()
         {
             Start();

@@ -225,10 +225,11 @@ public class Scrollpane : MonoBehaviour
 			float velocityMult = overScreenToCanvasScale;
 			int _scrollVelocitiesIndex = scrollVelocitiesIndex;
 			scrollVelocitiesIndex++;
-			if(scrollVelocitiesIndex >= scrollVelocities.Length)
+			if(scrollVelocitiesIndex > scrollVelocities.Length)
 			{
-				scrollVelocitiesIndex = scrollVelocities.Length-1;
-				for(int a=0; a<scrollVelocitiesIndex; a++)
+				scrollVelocitiesIndex = scrollVelocities.Length;
+				_scrollVelocitiesIndex = scrollVelocities.Length-1;
+				for(int a=0; a<_scrollVelocitiesIndex; a++)
 				{
 					scrollVelocities[a] = scrollVelocities[a+1];
 				}
@@ -290,7 +291,7 @@ public class Scrollpane : MonoBehaviour
 			{
 				scrollVelocityCount = 0;
 			}
-			for(int a=scrollVelocityCount; a>=0; a--)
+			for(int a=scrollVelocityCount-1; a>=0; a--)
 			{
 				_scrollVelocity += scrollVelocities[a];
 			}
@@ -339,7 +340,7 @@ public class Scrollpane : MonoBehaviour
 				}
 			}
 			
-			_scrollVelocity *= Application.targetFrameRate;
+			_scrollVelocity *= (Application.targetFrameRate > 0 ? Application.targetFrameRate : 1.0f/Time.unscaledDeltaTime);
 			
 			if(Mathf.Abs(quickSwipeDirection) > 0.5f)
 			{
