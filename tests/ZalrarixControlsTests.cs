@@ -142,6 +142,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Scrollpane_ADragOnAnyAddedTargetScrollsFromWhereTheContentStands()
+        {
+            Camera cam = Start();
+            Transform content = new GameObject("Content").transform;
+            content.localPosition = new Vector3(0, 500, 0);
+            var pane = new GameObject("List").AddComponent<Zalrarix.UI.Scrollpane>();
+            pane.Init(Zalrarix.UI.Scrollpane.Axis.Vertical, 1000, new[] { content }, false, true, 0, cam);
+            pane.SetLength(10000, true);
+            GameObject first = new GameObject("First", typeof(BoxCollider)), second = new GameObject("Second", typeof(BoxCollider));
+            pane.AddPointerTargets(new[] { first.AddComponent<Button>(), second.AddComponent<Button>() });
+
+            // 300 px on a 1080 px high screen are 600 units of the 2160 high canvas.
+            Input.QueueDrag(second, 0, 300);
+            Engine.Frames(6);
+            Assert.Equal(1100f, content.localPosition.y, 1);
+        }
+
+        [Fact]
         public void Scrollpane_CoastsAtTheSpeedOfTheLastDragFrames_AlsoWithNoTargetFrameRate()
         {
             Camera cam = Start();

@@ -1266,7 +1266,7 @@ public class Scrollpane : MonoBehaviour
 			{
 				pointerTarget.downTarget = gameObject;
 				pointerTarget.downFunction = "OnPointerTargetDown";
-				pointerTarget.downArgument = (a + newPointerTargets.Count).ToString();
+				pointerTarget.downArgument = (a + pointerTargets.Length).ToString();
 			}
 
 			newPointerTargets.Add(pointerTarget);

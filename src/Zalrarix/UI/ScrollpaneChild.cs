@@ -35,7 +35,7 @@ namespace Zalrarix.UI
 		public void Awake()
 		{
 			_x = transform.localPosition.x;
-			_y = transform.localPosition.y;
+			_y = -transform.localPosition.y;
 		}
 	}
 }
