@@ -289,6 +289,36 @@ namespace Tests
         }
 
         [Fact]
+        public void TextInputManagers_TabReachesAFieldAddedToTheListGivenAgain()
+        {
+            Start();
+            var custom = Zalrarix.TextInputManagers.CustomTouchKeyboard.Instance();
+            custom.keyboard = new GameObject("Keyboard").AddComponent<Zalrarix.UI.TouchKeyboard>();
+            var fields = new List<Zalrarix.UI.TextInputs.CustomTouchKeyboard>();
+            for (int i = 0; i < 2; i++)
+            {
+                fields.Add(Object.Instantiate(Resources.Load<GameObject>("Tests/Field")).AddComponent<Zalrarix.UI.TextInputs.CustomTouchKeyboard>());
+                custom.SetInputs(fields);
+            }
+            custom.SetInput(fields[0]);
+            Input.QueueKey(KeyCode.Tab);
+            RunQueued();
+            Assert.True(fields[1].bFocused);
+
+            var native = Zalrarix.TextInputManagers.NativeTouchKeyboard.Instance();
+            var nativeFields = new List<Zalrarix.UI.TextInputs.NativeTouchKeyboard>();
+            for (int i = 0; i < 2; i++)
+            {
+                nativeFields.Add(Object.Instantiate(Resources.Load<GameObject>("Tests/NativeField")).AddComponent<Zalrarix.UI.TextInputs.NativeTouchKeyboard>());
+                native.SetInputs(nativeFields);
+            }
+            native.SetInput(nativeFields[0]);
+            Input.QueueKey(KeyCode.Tab);
+            RunQueued();
+            Assert.Same(nativeFields[1], native.GetInput());
+        }
+
+        [Fact]
         public void Pathfinder_GoesRoundAWallAndFindsNoneWhenWalledIn()
         {
             var finder = new Zalrarix.Pathfinding.Pathfinder();

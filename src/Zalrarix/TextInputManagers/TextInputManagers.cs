@@ -109,7 +109,10 @@ namespace Zalrarix.TextInputManagers
 		public void SetInputs(List<Zalrarix.UI.TextInputs.CustomTouchKeyboard> value)
 		{
 			inputs.Clear();
-			inputs = value;
+			if (value != null)
+			{
+				inputs.AddRange(value);
+			}
 		}
 
 		/// <summary>
@@ -551,7 +554,10 @@ namespace Zalrarix.TextInputManagers
 		public void SetInputs(List<Zalrarix.UI.TextInputs.NativeTouchKeyboard> value)
 		{
 			inputs.Clear();
-			inputs = value;
+			if (value != null)
+			{
+				inputs.AddRange(value);
+			}
 		}
 
 		/// <summary>
