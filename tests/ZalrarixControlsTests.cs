@@ -142,6 +142,27 @@ namespace Tests
         }
 
         [Fact]
+        public void Rotator3D_ResettingTheCameraKeepsItsClampedPitch()
+        {
+            Camera cam = Start();
+            cam.transform.rotation = Quaternion.AngleAxis(30, Vector3.right);
+            cam.transform.position = cam.transform.rotation * new Vector3(0, 0, -10);
+            var rotator = new GameObject("Rotator").AddComponent<Zalrarix.Rotator3D>();
+            rotator.rotationTarget = Zalrarix.Rotator3D.RotationTarget.Camera;
+            rotator.bRotateClampedAroundAxisX = true;
+            rotator.minDegreesClampedAxisX = -80;
+            rotator.maxDegreesClampedAxisX = 80;
+            rotator.cam = cam;
+            rotator.Init();
+
+            rotator.SetFocusPosition(Vector3.zero, true);
+            rotator.SetCamera(cam);
+            rotator.SetFocusPosition(Vector3.zero, true);
+            Assert.Equal(30f, cam.transform.eulerAngles.x, 2);
+            Assert.Equal(10f, cam.transform.position.magnitude, 3);
+        }
+
+        [Fact]
         public void Scrollpane_ADragOnAnyAddedTargetScrollsFromWhereTheContentStands()
         {
             Camera cam = Start();

@@ -423,7 +423,7 @@ namespace Zalrarix {
 		}
 
         public void SetCameraRotation(Quaternion rotation, bool bApplyDegreesClampedAxisX = false) {
-            if(bRotateClampedAroundAxisX) {
+            if(bRotateClampedAroundAxisX && bApplyDegreesClampedAxisX) {
                 rotation *= Quaternion.AngleAxis(degreesClampedAxisX, Vector3.right);
             }
             rotation *= defaultInputRotation;
