@@ -363,6 +363,24 @@ namespace Tests
         }
 
         [Fact]
+        public void Pathfinder_TakesTheShortestRouteWithDiagonals()
+        {
+            var finder = new Zalrarix.Pathfinding.Pathfinder();
+            finder.Init(5, 5);
+            finder.nodes[1][1].bWalkable = false;
+            finder.nodes[3][4].bWalkable = false;
+
+            // Straight steps cost 10 and diagonal ones 14: the shortest route to the far corner
+            // costs 68, four straight steps and two diagonal ones.
+            finder.CalculatePath(0, 0, 4, 4);
+            int cost = 0;
+            for (int i = 1; i < finder.path.Count; i++)
+                cost += finder.path[i].row != finder.path[i - 1].row && finder.path[i].column != finder.path[i - 1].column ? 14 : 10;
+            Assert.Equal((4, 4), (finder.path[^1].column, finder.path[^1].row));
+            Assert.Equal(68, cost);
+        }
+
+        [Fact]
         public void PlayerController_ReadsTheSecondPlayersJoystickThroughItsDeadZone()
         {
             Start();

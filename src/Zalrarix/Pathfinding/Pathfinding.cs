@@ -2,9 +2,9 @@
  * Finds a shortest route on a rectangular grid using A*. Init builds nodes[row][column], callers
  * block cells through bWalkable, and CalculatePath fills path from start to goal inclusive, or
  * leaves it empty when there is no route. Straight steps cost 10 and diagonal steps 14, and the
- * estimate to the goal is Manhattan distance times 10. Nodes keep their search state (parent, G,
- * H, F) between calls, and path holds the grid's own Node objects, so it is valid only until the
- * next search.
+ * estimate to the goal is the cost of the diagonal and then straight steps to it on an open grid,
+ * which never exceeds the true cost. Nodes keep their search state (parent, G, H, F) between
+ * calls, and path holds the grid's own Node objects, so it is valid only until the next search.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -30,13 +30,14 @@ namespace Zalrarix.Pathfinding
 		/// <summary>
 		/// Sets p as the node this one is reached from and recomputes the costs. From a p with G 20
 		/// to a diagonal cell at row 3, column 1, with the goal at row 5, column 4: G = 20 + 14 =
-		/// 34, H = (2 + 3) * 10 = 50, F = 84.
+		/// 34, H = 2 * 14 + 1 * 10 = 38, F = 72.
 		/// </summary>
 		public void Update(Node p, bool bDiagonal, int endRow, int endColumn)
 		{
 			parent = p;
 			G = CalculateG(p, bDiagonal);
-			H = (Mathf.Abs(endRow - row) + Mathf.Abs(endColumn - column)) * 10;
+			int rows = Mathf.Abs(endRow - row), columns = Mathf.Abs(endColumn - column);
+			H = (rows + columns) * 10 - System.Math.Min(rows, columns) * 6;
 			F = G + H;
 		}
 		
