@@ -338,7 +338,7 @@ namespace Zalrarix
                     if (!rcHit.transform.GetComponent<RectTransform>())
                         continue;
 
-                    Vector3 vTest = Camera.main.transform.TransformPoint(rcHit.point);
+                    Vector3 vTest = Camera.main.transform.InverseTransformPoint(rcHit.point);
                     if (iIndex < 0)
                     {
                         iIndex = i;
