@@ -44,7 +44,8 @@ namespace Zalrarix
 
         public static string GetRoundedFloatToDigitsString(float value, int digits)
         {
-            string[] sSplits = value.ToString().Split('.');
+            string sSeparator = System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
+            string[] sSplits = value.ToString().Split(sSeparator);
             if (sSplits.Length < 1)
             {
                 return "0";
@@ -76,7 +77,7 @@ namespace Zalrarix
                 return sSplits[0];
             }
 
-            return sSplits[0] + "." + sLastString;
+            return sSplits[0] + sSeparator + sLastString;
         }
 
         // Returns the angle of the continuation of a direction (vector2) 
