@@ -33,6 +33,23 @@ namespace Tests
 
         static Touch Finger(int id, float x) { return new Touch { fingerId = id, position = new Vector2(x, 540), phase = TouchPhase.Moved }; }
 
+        // Drags on target by (dx, dy) px over the given frames and returns how far the first frame
+        // after the release carries the value read; then lets the coasting end. That frame moves
+        // at the mean of the last three: two drag frames and the release frame, which moves 0.
+        static float Coast(GameObject target, System.Func<float> read, float dx, float dy, int steps)
+        {
+            Input.QueueDrag(target, dx, dy, steps);
+            Engine.Frames(steps + 2);
+            float atRelease = read();
+            Engine.Step();
+            float coast = read() - atRelease;
+            RunQueued();
+            Engine.Frames(300);
+            return coast;
+        }
+
+        static float Turn(float degrees) { return (degrees % 360 + 540) % 360 - 180; }
+
         [Fact]
         public void Rotator3D_DragOnAPartTurnsTheModelAndAPinchZoomsWithinTheLimits()
         {
@@ -93,6 +110,104 @@ namespace Tests
             Engine.Step();
             Assert.Equal(2f, cylinder.GetZoom(false));
             Assert.Equal(2f, Vector3.Distance(cam.transform.position, Vector3.zero), 3);
+        }
+
+        [Fact]
+        public void Rotator3DAndCylinder3D_CoastAtTheSpeedOfTheLastDragFrames_AlsoWithNoTargetFrameRate()
+        {
+            // 80 px a frame turn 20 degrees a frame, 40 px 10; the second, shorter drag comes with
+            // the frame rate left to the device. The coast starts at 2/3 of that (see Coast).
+            Camera cam = Start();
+            GameObject part = new GameObject("Part", typeof(BoxCollider));
+            var rotator = new GameObject("Rotator").AddComponent<Zalrarix.Rotator3D>();
+            rotator.cam = cam;
+            rotator.rotationTarget = Zalrarix.Rotator3D.RotationTarget.Object;
+            rotator.Init();
+            rotator.SetPointerTargets(new[] { part.AddComponent<Button>() });
+            System.Func<float> yaw = () => rotator.transform.eulerAngles.y;
+            Assert.Equal(-20f * 2 / 3, Turn(Coast(part, yaw, 400, 0, 5)), 1);
+            Application.targetFrameRate = -1;
+            Assert.Equal(-10f * 2 / 3, Turn(Coast(part, yaw, 120, 0, 3)), 1);
+
+            cam = Start();
+            cam.transform.position = new Vector3(0, 0, -4);
+            var cylinder = new GameObject("Cylinder").AddComponent<Zalrarix.Cylinder3D>();
+            cylinder.Init(cam, Vector3.zero);
+            part = new GameObject("Part", typeof(BoxCollider));
+            cylinder.SetPointerTargets(new[] { part.AddComponent<Button>() });
+            yaw = () => cam.transform.eulerAngles.y;
+            Assert.Equal(20f * 2 / 3, Turn(Coast(part, yaw, 400, 0, 5)), 1);
+            Application.targetFrameRate = -1;
+            Assert.Equal(10f * 2 / 3, Turn(Coast(part, yaw, 120, 0, 3)), 1);
+        }
+
+        [Fact]
+        public void Rotator3D_ResettingTheCameraKeepsItsClampedPitch()
+        {
+            Camera cam = Start();
+            cam.transform.rotation = Quaternion.AngleAxis(30, Vector3.right);
+            cam.transform.position = cam.transform.rotation * new Vector3(0, 0, -10);
+            var rotator = new GameObject("Rotator").AddComponent<Zalrarix.Rotator3D>();
+            rotator.rotationTarget = Zalrarix.Rotator3D.RotationTarget.Camera;
+            rotator.bRotateClampedAroundAxisX = true;
+            rotator.minDegreesClampedAxisX = -80;
+            rotator.maxDegreesClampedAxisX = 80;
+            rotator.cam = cam;
+            rotator.Init();
+
+            rotator.SetFocusPosition(Vector3.zero, true);
+            rotator.SetCamera(cam);
+            rotator.SetFocusPosition(Vector3.zero, true);
+            Assert.Equal(30f, cam.transform.eulerAngles.x, 2);
+            Assert.Equal(10f, cam.transform.position.magnitude, 3);
+        }
+
+        [Fact]
+        public void Scrollpane_ADragOnAnyAddedTargetScrollsFromWhereTheContentStands()
+        {
+            Camera cam = Start();
+            Transform content = new GameObject("Content").transform;
+            content.localPosition = new Vector3(0, 500, 0);
+            var pane = new GameObject("List").AddComponent<Zalrarix.UI.Scrollpane>();
+            pane.Init(Zalrarix.UI.Scrollpane.Axis.Vertical, 1000, new[] { content }, false, true, 0, cam);
+            pane.SetLength(10000, true);
+            GameObject first = new GameObject("First", typeof(BoxCollider)), second = new GameObject("Second", typeof(BoxCollider));
+            pane.AddPointerTargets(new[] { first.AddComponent<Button>(), second.AddComponent<Button>() });
+
+            // 300 px on a 1080 px high screen are 600 units of the 2160 high canvas.
+            Input.QueueDrag(second, 0, 300);
+            Engine.Frames(6);
+            Assert.Equal(1100f, content.localPosition.y, 1);
+        }
+
+        [Fact]
+        public void Scrollpane_CoastsAtTheSpeedOfTheLastDragFrames_AlsoWithNoTargetFrameRate()
+        {
+            Camera cam = Start();
+            Transform content = new GameObject("Content").transform;
+            var pane = new GameObject("List").AddComponent<Zalrarix.UI.Scrollpane>();
+            pane.Init(Zalrarix.UI.Scrollpane.Axis.Vertical, 1000, new[] { content }, false, true, 0, cam);
+            pane.SetLength(20000, true);
+            GameObject area = new GameObject("Area", typeof(BoxCollider));
+            pane.SetPointerTargets(new[] { area.AddComponent<Button>() });
+
+            // 120 px a frame move the content 240 units a frame, 60 px 120 units; the coast starts
+            // at 2/3 of that (see Coast).
+            System.Func<float> y = () => content.localPosition.y;
+            Assert.Equal(240f * 2 / 3, Coast(area, y, 0, 600, 5), 1);
+            Application.targetFrameRate = -1;
+            Assert.Equal(120f * 2 / 3, Coast(area, y, 0, 180, 3), 1);
+        }
+
+        [Fact]
+        public void Scrollpane_LoopingWithNoChildrenYetTakesItsDragSettings()
+        {
+            Start();
+            var pane = new GameObject("List").AddComponent<Zalrarix.UI.Scrollpane>();
+            // On a task of its own, so that a hang fails the test instead of stopping the run.
+            var settings = System.Threading.Tasks.Task.Run(() => { pane.EnableDrag(false); pane.SetLengthAndWindowSize(2000, 1000, true); });
+            Assert.True(settings.Wait(5000));
+            Assert.True(pane.GetEnableDrag());
         }
 
         [Fact]
@@ -195,6 +310,36 @@ namespace Tests
         }
 
         [Fact]
+        public void TextInputManagers_TabReachesAFieldAddedToTheListGivenAgain()
+        {
+            Start();
+            var custom = Zalrarix.TextInputManagers.CustomTouchKeyboard.Instance();
+            custom.keyboard = new GameObject("Keyboard").AddComponent<Zalrarix.UI.TouchKeyboard>();
+            var fields = new List<Zalrarix.UI.TextInputs.CustomTouchKeyboard>();
+            for (int i = 0; i < 2; i++)
+            {
+                fields.Add(Object.Instantiate(Resources.Load<GameObject>("Tests/Field")).AddComponent<Zalrarix.UI.TextInputs.CustomTouchKeyboard>());
+                custom.SetInputs(fields);
+            }
+            custom.SetInput(fields[0]);
+            Input.QueueKey(KeyCode.Tab);
+            RunQueued();
+            Assert.True(fields[1].bFocused);
+
+            var native = Zalrarix.TextInputManagers.NativeTouchKeyboard.Instance();
+            var nativeFields = new List<Zalrarix.UI.TextInputs.NativeTouchKeyboard>();
+            for (int i = 0; i < 2; i++)
+            {
+                nativeFields.Add(Object.Instantiate(Resources.Load<GameObject>("Tests/NativeField")).AddComponent<Zalrarix.UI.TextInputs.NativeTouchKeyboard>());
+                native.SetInputs(nativeFields);
+            }
+            native.SetInput(nativeFields[0]);
+            Input.QueueKey(KeyCode.Tab);
+            RunQueued();
+            Assert.Same(nativeFields[1], native.GetInput());
+        }
+
+        [Fact]
         public void Pathfinder_GoesRoundAWallAndFindsNoneWhenWalledIn()
         {
             var finder = new Zalrarix.Pathfinding.Pathfinder();
@@ -215,6 +360,24 @@ namespace Tests
             finder.nodes[4][2].bWalkable = false;
             finder.CalculatePath(0, 0, 4, 0);
             Assert.Empty(finder.path);
+        }
+
+        [Fact]
+        public void Pathfinder_TakesTheShortestRouteWithDiagonals()
+        {
+            var finder = new Zalrarix.Pathfinding.Pathfinder();
+            finder.Init(5, 5);
+            finder.nodes[1][1].bWalkable = false;
+            finder.nodes[3][4].bWalkable = false;
+
+            // Straight steps cost 10 and diagonal ones 14: the shortest route to the far corner
+            // costs 68, four straight steps and two diagonal ones.
+            finder.CalculatePath(0, 0, 4, 4);
+            int cost = 0;
+            for (int i = 1; i < finder.path.Count; i++)
+                cost += finder.path[i].row != finder.path[i - 1].row && finder.path[i].column != finder.path[i - 1].column ? 14 : 10;
+            Assert.Equal((4, 4), (finder.path[^1].column, finder.path[^1].row));
+            Assert.Equal(68, cost);
         }
 
         [Fact]
