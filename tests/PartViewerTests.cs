@@ -30,7 +30,7 @@ namespace Tests
             Player.Run("seconds 3");
             TALLELOR.Scenes.Splash.Scene.scene = "TALLELOR.Scenes.Landing";
             Assert.Equal(PartScene, SceneManager.GetActiveScene().name);
-            return GameObject.Find("Pump." + partNumber).GetComponent<Part>();
+            return GameObject.Find("Pump." + partNumber)?.GetComponent<Part>();
         }
 
         static void Tap(string path, float seconds = 3)
@@ -209,6 +209,18 @@ namespace Tests
                 Assert.Equal("TALLELOR.Scenes.Landing", SceneManager.GetActiveScene().name);
             }
             finally { pump.bExitToCategoryFromPart = true; }
+        }
+
+        [Fact]
+        public void APartNumberWithNoModelOrPump_StillSetsUpTheScene_AndBackLeavesToLanding()
+        {
+            int lines = Debug.lines.Count;
+            Assert.Null(Open(""));
+            Tap(Sidebar + "BtnReset", 1);
+            Tap(Sidebar + "BtnBack");
+
+            Assert.Equal("TALLELOR.Scenes.Landing", SceneManager.GetActiveScene().name);
+            Assert.DoesNotContain(Debug.lines.Skip(lines), l => l.StartsWith("[Exception]"));
         }
 
         [Fact]

@@ -93,8 +93,8 @@ namespace TALLELOR.Scenes.Part
 			if (pump != null)
 				TALLELOR.Popups.HeadsUpDisplay.Popup.instance.SetTitleAndModel(pump.partViewTitle, modelNumberToDisplay);
 
-			JSONNode bEnableXray = part.partData["CameraData"]["bXrayEnabled"];
-			JSONNode bEnableExplosion = part.partData["CameraData"]["bExplosionEnabled"];
+			JSONNode bEnableXray = part != null ? part.partData["CameraData"]["bXrayEnabled"] : null;
+			JSONNode bEnableExplosion = part != null ? part.partData["CameraData"]["bExplosionEnabled"] : null;
 
 			if (bEnableXray != null && bEnableExplosion != null)
 			{
@@ -121,14 +121,14 @@ namespace TALLELOR.Scenes.Part
 
 			// Instantiate models modal
 			modelsModal = PopupManager.Load<TALLELOR.Scenes.Part.Popups.ModelsModal.Popup>();
-			modelsModal.Init(part.partData["ProductMatrix"]);
+			modelsModal.Init(part != null ? part.partData["ProductMatrix"] : null);
 			modelsModal.SetDirection(1, true);
 		}
 
 		string targetScene = "";
 		private void OnBackBtnPressed()
 		{
-			if (TALLELOR.Data.JSON.data.GetPumpByPartNumber(partNumber).bExitToCategoryFromPart)
+			if (pump != null && pump.bExitToCategoryFromPart)
 			{
 				TALLELOR.Scenes.Category.Scene.category = TALLELOR.Data.JSON.data.GetCategoryByPartNumber(partNumber);
 				targetScene = "TALLELOR.Scenes.Category";
@@ -141,15 +141,18 @@ namespace TALLELOR.Scenes.Part
 		}
 		private void OnResetBtnPressed()
 		{
-			part.SetInfoView();
+			if (part != null)
+				part.SetInfoView();
 		}
 		private void OnPartsBtnPressed()
 		{
-			part.SetPartView();
+			if (part != null)
+				part.SetPartView();
 		}
 		private void OnFlowBtnPressed()
 		{
-			part.SetFlowView();
+			if (part != null)
+				part.SetFlowView();
 		}
 		private void OnQRBtnPressed()
 		{
@@ -163,7 +166,7 @@ namespace TALLELOR.Scenes.Part
 
 		private void Update()
 		{
-			if (part.rotator.IsPanning() || part.rotator.IsZooming())
+			if (part != null && (part.rotator.IsPanning() || part.rotator.IsZooming()))
 			{
 				if (part.state == Part.State.INFO)
 					part.SetIdleView();
@@ -171,7 +174,7 @@ namespace TALLELOR.Scenes.Part
 		}
 		private void OnClickCameraView()
 		{
-			if (part.state == Part.State.INFO)
+			if (part != null && part.state == Part.State.INFO)
 				part.SetIdleView();
 
 			Vector2 screenSizeInUnits = ScreenUtilities.screenSizeInUnits;
