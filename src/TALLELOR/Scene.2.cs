@@ -71,7 +71,7 @@ namespace TALLELOR
                         else
                         {
                             NativeCamera.OpenSettings();
-                            SceneManager.LoadScene("TALLELOR.Scenes.Scan");
+                            SceneManager.LoadScene("TALLELOR.Scenes.Landing");
                         }
                     }
 
@@ -93,7 +93,7 @@ namespace TALLELOR
                         }
                     }
 
-                    tex = new WebCamTexture(devices[deviceIndex].name, Mathf.RoundToInt(ScreenUtilities.screenSizeInUnits.x * 0.5f), Mathf.RoundToInt(ScreenUtilities.screenSizeInUnits.y * 0.5f));
+                    tex = new WebCamTexture(deviceIndex == -1 ? string.Empty : devices[deviceIndex].name, Mathf.RoundToInt(ScreenUtilities.screenSizeInUnits.x * 0.5f), Mathf.RoundToInt(ScreenUtilities.screenSizeInUnits.y * 0.5f));
 
                     cameraViewRenderer.material.mainTexture = tex;
                     tex.Play();
