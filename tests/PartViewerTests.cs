@@ -149,6 +149,34 @@ namespace Tests
         }
 
         [Fact]
+        public void AClickablePartsBoundsCenter_CountsItsOwnRendererOnce()
+        {
+            Engine.Reset();
+            var go = new GameObject("Housing", typeof(MeshRenderer));
+            var child = new GameObject("Bolt", typeof(MeshRenderer));
+            child.transform.SetParent(go.transform);
+            child.transform.position = new Vector3(3, 0, 0);
+
+            var part = go.AddComponent<TALLELOR.Scenes.Part.ClickablePart>();
+
+            AssertNear(new Vector3(1.5f, 0, 0), part.GetBoundsCenter());
+        }
+
+        [Fact]
+        public void ADataRowGivenTheEmptyRowOfAPartWithNoRowData_FillsItsFourLabels()
+        {
+            Engine.Reset();
+            var go = new GameObject("DataRow", typeof(RectTransform));
+            for (int i = 1; i <= 4; i++)
+                new GameObject("TxtData." + i, typeof(RectTransform), typeof(TextMeshProUGUI)).transform.SetParent(go.transform);
+            var row = go.AddComponent<TALLELOR.Scenes.Part.Popups.ModelsModal.DataRow>();
+
+            row.Init(",,,,");
+
+            Assert.Equal("", Text(row, "TxtData.4"));
+        }
+
+        [Fact]
         public void ATapOnAPartWithNoEntryInThePartData_OpensNothing()
         {
             Open("EP20X");

@@ -38,7 +38,10 @@ namespace TALLELOR
                     if (r != null)
                         renderers.Add(r);
 
-                    renderers.AddRange(GetComponentsInChildren<Renderer>());
+                    // The children's renderers hold this object's own too, which is listed once above.
+                    foreach (Renderer child in GetComponentsInChildren<Renderer>())
+                        if (child != r)
+                            renderers.Add(child);
 
                     for (int i = 0; i < renderers.Count; ++i)
                         materials.Add(renderers[i].sharedMaterial);

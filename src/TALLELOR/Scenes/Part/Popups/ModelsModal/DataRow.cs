@@ -22,7 +22,7 @@ namespace TALLELOR.Scenes.Part.Popups.ModelsModal
     {
       string[] datas = data.Split( ',' );
       float heightDelta = 0;
-      for( int i = 0; i < datas.Length; ++i )
+      for( int i = 0; i < datas.Length && i < 4; ++i )
       {
         TextMeshProUGUI txt = this.transform.Find( "TxtData." + ( i + 1 ).ToString() ).GetComponent<TextMeshProUGUI>();
         heightDelta = Mathf.Max( heightDelta, this.SetTextAndGetHeightDelta( txt, datas[ i ] ) );
