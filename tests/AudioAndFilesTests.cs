@@ -222,6 +222,38 @@ namespace Tests
         }
 
         [Fact]
+        public void Audio_APreloadedTrackFadedIn_BecomesTheCurrentTrack()
+        {
+            StartZalrarixClock();
+            AudioSource music = Audio.Instance().GetComponents<AudioSource>()[0];
+            Audio.FadeMusicIn("TALLELOR/Audio/Theme", 0.5f);
+            Audio.PreloadMusic("TALLELOR/Audio/Menu");
+            Engine.Frames(45);
+
+            Audio.FadeMusicIn("TALLELOR/Audio/Menu", 0.5f);
+            Engine.Frames(90);
+
+            Assert.Equal("Menu", music.clip.name);
+            Assert.True(Audio.IsMusicPlaying("TALLELOR/Audio/Menu"));
+            Assert.False(Audio.IsMusicPlaying("TALLELOR/Audio/Theme"));
+        }
+
+        [Fact]
+        public void Audio_RaisesOnMusicLoop_EachTimeALoopingTrackWraps()
+        {
+            StartZalrarixClock();
+            AudioSource music = Audio.Instance().GetComponents<AudioSource>()[0];
+            music.clip = AudioClip.Create("Loop", 44100, 1, 44100, false);
+            music.Play();
+            int loops = 0;
+            Audio.OnMusicLoop = () => loops++;
+            try { Engine.Frames(150); }
+            finally { Audio.OnMusicLoop = null; }
+
+            Assert.Equal(2, loops);
+        }
+
+        [Fact]
         public void Countdown_ShowsThreeTwoOneGo_AndHidesItself()
         {
             StartZalrarixClock();

@@ -20,8 +20,9 @@ namespace TALLELOR
     {
 
         /// <summary>
-        /// Path of the most recently requested track. FadeMusicInInternal compares against it to
-        /// skip reloading, and it is cleared when its load produced no clip.
+        /// Path of the most recently requested track (a preloaded one once it starts playing).
+        /// FadeMusicInInternal compares against it to skip reloading, and it is cleared when its
+        /// load produced no clip.
         /// </summary>
         string currentClipPath = string.Empty;
         /// <summary>
@@ -223,15 +224,19 @@ namespace TALLELOR
 
         public delegate void Event();
         public static Event OnMusicLoop;
+        float lastMusicTime;
 
         private void LateUpdate()
         {
-            // Fires OnMusicLoop when playback time reaches the clip length. It needs both a
-            // subscriber and an assigned clip.
-            if (OnMusicLoop != null && musicAudioSource.clip != null && musicAudioSource.time >= musicAudioSource.clip.length)
+            // Fires OnMusicLoop when playback time wraps back below where it was last frame, as a
+            // looping track does on reaching the clip length. It needs both a subscriber and a
+            // playing clip.
+            float musicTime = musicAudioSource.time;
+            if (OnMusicLoop != null && musicAudioSource.clip != null && musicAudioSource.isPlaying && musicTime < lastMusicTime)
             {
                 OnMusicLoop();
             }
+            lastMusicTime = musicTime;
         }
 
         void OnAnimationUpdate()
@@ -282,8 +287,10 @@ namespace TALLELOR
                 musicAudioSource.Play();
                 timeAnimation.SetDirection(1, false);
 
-                // Clears the preload state once it has been used, so a later request for the same
-                // path goes through the normal load.
+                // The preloaded track becomes the current one. Then the preload state is cleared,
+                // so a later request for the same path takes the current-path branch.
+                currentClip = preloadClip;
+                currentClipPath = preloadClipPath;
                 preloadClip = null;
                 preloadClipPath = string.Empty;
             }
