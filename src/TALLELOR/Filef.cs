@@ -24,7 +24,7 @@ namespace TALLELOR
 
         public static Texture2D LoadStreamingTexture(string location, bool bTransparent = true)
         {
-            return TextureFromBytes(Zalrarix.Filef.LoadFileFromStreamingAssetsAsBytes(location), true);
+            return TextureFromBytes(Zalrarix.Filef.LoadFileFromStreamingAssetsAsBytes(location), bTransparent);
         }
 
         public static Texture2D TextureFromBytes(byte[] bytes, bool bTransparent = true, bool bAddDilation = true)

@@ -113,7 +113,13 @@ namespace TALLELOR
         public static void Cleanup()
         {
             // Drops the byte buffer and the reader, then forces a garbage collection; the next
-            // StartReadQR creates both again.
+            // StartReadQR creates both again. A read still running keeps them, and clears
+            // bIsWorking itself when it ends, so no second read starts beside it.
+            if (bIsWorking)
+            {
+                return;
+            }
+
             bytePixels = null;
             reader = null;
             result = string.Empty;

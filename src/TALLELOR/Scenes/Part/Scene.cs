@@ -269,6 +269,8 @@ namespace TALLELOR.Scenes.Part
 			cameraViewRT.anchoredPosition = new Vector2(312.0f + safeAreaOffsetLeft, 0.0f);
 			cameraViewRT.sizeDelta = new Vector2(screenSizeInUnits.x - (312.0f + safeAreaOffsetLeft), cameraViewRT.sizeDelta.y);
 
+			if (viewRenderTexture != null)
+				viewRenderTexture.Release();
 			viewRenderTexture = new RenderTexture(Mathf.RoundToInt(cameraViewRT.sizeDelta.x), Mathf.RoundToInt(cameraViewRT.sizeDelta.y), 24);
 			cameraView.texture = viewRenderTexture;
 			if (part != null)
@@ -288,6 +290,8 @@ namespace TALLELOR.Scenes.Part
 				TALLELOR.Popups.HeadsUpDisplay.Popup.instance.SetTitleAndModel("", "");
 
 			ScreenUtilities.OnResize -= OnResize;
+			if (viewRenderTexture != null)
+				viewRenderTexture.Release();
 		}
 	}
 }

@@ -158,6 +158,7 @@ namespace TALLELOR.Scenes.Part.Popups.PartZoom
 
 			(transform as RectTransform).sizeDelta = screenSizeInUnits;
 			contentCurrentPosition = contentOriginalPosition + new Vector2(-safeAreaOffsetRight, 0.0f);
+			contentRect.anchoredPosition = contentCurrentPosition;
 		}
 		protected override void OnAnimationUpdate()
 		{
