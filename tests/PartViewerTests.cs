@@ -30,7 +30,7 @@ namespace Tests
             Player.Run("seconds 3");
             TALLELOR.Scenes.Splash.Scene.scene = "TALLELOR.Scenes.Landing";
             Assert.Equal(PartScene, SceneManager.GetActiveScene().name);
-            return GameObject.Find("Pump." + partNumber).GetComponent<Part>();
+            return GameObject.Find("Pump." + partNumber)?.GetComponent<Part>();
         }
 
         static void Tap(string path, float seconds = 3)
@@ -149,6 +149,34 @@ namespace Tests
         }
 
         [Fact]
+        public void AClickablePartsBoundsCenter_CountsItsOwnRendererOnce()
+        {
+            Engine.Reset();
+            var go = new GameObject("Housing", typeof(MeshRenderer));
+            var child = new GameObject("Bolt", typeof(MeshRenderer));
+            child.transform.SetParent(go.transform);
+            child.transform.position = new Vector3(3, 0, 0);
+
+            var part = go.AddComponent<TALLELOR.Scenes.Part.ClickablePart>();
+
+            AssertNear(new Vector3(1.5f, 0, 0), part.GetBoundsCenter());
+        }
+
+        [Fact]
+        public void ADataRowGivenTheEmptyRowOfAPartWithNoRowData_FillsItsFourLabels()
+        {
+            Engine.Reset();
+            var go = new GameObject("DataRow", typeof(RectTransform));
+            for (int i = 1; i <= 4; i++)
+                new GameObject("TxtData." + i, typeof(RectTransform), typeof(TextMeshProUGUI)).transform.SetParent(go.transform);
+            var row = go.AddComponent<TALLELOR.Scenes.Part.Popups.ModelsModal.DataRow>();
+
+            row.Init(",,,,");
+
+            Assert.Equal("", Text(row, "TxtData.4"));
+        }
+
+        [Fact]
         public void ATapOnAPartWithNoEntryInThePartData_OpensNothing()
         {
             Open("EP20X");
@@ -209,6 +237,18 @@ namespace Tests
                 Assert.Equal("TALLELOR.Scenes.Landing", SceneManager.GetActiveScene().name);
             }
             finally { pump.bExitToCategoryFromPart = true; }
+        }
+
+        [Fact]
+        public void APartNumberWithNoModelOrPump_StillSetsUpTheScene_AndBackLeavesToLanding()
+        {
+            int lines = Debug.lines.Count;
+            Assert.Null(Open(""));
+            Tap(Sidebar + "BtnReset", 1);
+            Tap(Sidebar + "BtnBack");
+
+            Assert.Equal("TALLELOR.Scenes.Landing", SceneManager.GetActiveScene().name);
+            Assert.DoesNotContain(Debug.lines.Skip(lines), l => l.StartsWith("[Exception]"));
         }
 
         [Fact]
