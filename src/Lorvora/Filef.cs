@@ -58,9 +58,9 @@ namespace Lorvora
 				foreach (DirectoryInfo subdirectory in directory.EnumerateDirectories())
 					subdirectory.Delete(true);
 			}
-			catch
+			catch (DirectoryNotFoundException)
 			{
-				// the file is not exist.
+				// the directory does not exist.
 				
 			}
 		}
