@@ -45,7 +45,7 @@ namespace Lorvora.Assets
                         Console.WriteLine(assets[inputFileIndex] + " is " + fs2.Length.ToString() + " bytes in length. Relative path " + relativePath);
 
                         /** Practically speaking, Unity can't ever really read in files more than 2GBs into memory. Report back errors in the file if this is encountered */
-						if (fs2.Length < 2147483647)
+						if (fs2.Length < int.MaxValue)
 						{
                             /** Start marking down the metaData later */
 							Meta.Asset asset = new Meta.Asset();
