@@ -33,7 +33,7 @@ namespace Lorvora.Assets
                 List<string> assets = Directory.EnumerateFiles(inputFolder, "*", SearchOption.AllDirectories).ToList();
 
                 string[] pathParts = inputFolder.Split(Path.DirectorySeparatorChar);
-                string outputPath = pathParts[pathParts.Length - 1];
+                string folderName = pathParts[pathParts.Length - 1];
 
                 int relativePathOffset = inputFolder.Length;
 
@@ -41,7 +41,7 @@ namespace Lorvora.Assets
 				{
 					using (FileStream fs2 = File.Open(assets[inputFileIndex], FileMode.Open, FileAccess.Read, FileShare.Read))
 					{
-                        string relativePath = (outputPath + assets[inputFileIndex].Substring(relativePathOffset)).Replace(Path.DirectorySeparatorChar, '\\');
+                        string relativePath = (folderName + assets[inputFileIndex].Substring(relativePathOffset)).Replace(Path.DirectorySeparatorChar, '\\');
                         Console.WriteLine(assets[inputFileIndex] + " is " + fs2.Length.ToString() + " bytes in length. Relative path " + relativePath);
 
                         /** Practically speaking, Unity can't ever really read in files more than 2GBs into memory. Report back errors in the file if this is encountered */
