@@ -13,7 +13,7 @@ namespace Lorvora.Assets
 		private bool bIsDownloading;
 		private WebRequest webRequest;
 
-		public static void GetAsset(string downloadURL, AssetEvent callback, AssetDownloadProgressEvent downloadUpdate, AssetEvent failedCallback, bool nextInQeue = false, object customData = null)
+		public static void GetAsset(string downloadURL, AssetEvent callback, AssetDownloadProgressEvent downloadUpdate, AssetEvent failedCallback, bool nextInQueue = false, object customData = null)
 		{
 			AssetRequest request = new AssetRequest();
 			request.downloadURL = downloadURL;
@@ -21,10 +21,10 @@ namespace Lorvora.Assets
 			request.failedCallback = failedCallback;
 			request.customData = customData;
 			request.downloadUpdate = downloadUpdate;
-			GetInstance().AddRequest(request, nextInQeue);
+			GetInstance().AddRequest(request, nextInQueue);
 		}
 		
-		public static void SaveAsset(string downloadURL, string localURL, AssetEvent callback, AssetDownloadProgressEvent downloadUpdate, AssetEvent failedCallback, bool nextInQeue = false, object customData = null)
+		public static void SaveAsset(string downloadURL, string localURL, AssetEvent callback, AssetDownloadProgressEvent downloadUpdate, AssetEvent failedCallback, bool nextInQueue = false, object customData = null)
 		{
 			AssetRequest request = new AssetRequest();
 			request.downloadURL = downloadURL;
@@ -33,7 +33,7 @@ namespace Lorvora.Assets
 			request.failedCallback = failedCallback;
 			request.customData = customData;
 			request.downloadUpdate = downloadUpdate;
-			GetInstance().AddRequest(request, nextInQeue);
+			GetInstance().AddRequest(request, nextInQueue);
 		}
 		
 		private static Downloader GetInstance()
