@@ -232,7 +232,7 @@ namespace Zalrarix
 			{
 				// A new drag starts when none is running or the pointer has just gone down, so a
 				// fresh touch resets the start point and clears inertia.
-				if (!panning || (pointer != null && pointer.state == Pointer.State.DOWN))
+				if (!panning || (pointer != null && pointer.state == Pointer.State.Down))
 				{
 					if (pointer != null)
 					{
@@ -605,7 +605,7 @@ namespace Zalrarix
 									for (int i = 0; i < Input.pointerCount; i++)
 									{
 										Pointer touch = Input.GetPointerByIndex(i);
-										if (touch.fingerId != fingerId1 && touch.state == Pointer.State.DOWN)
+										if (touch.fingerId != fingerId1 && touch.state == Pointer.State.Down)
 										{
 											float screenWidth = UnityEngine.Screen.width;
 											float screenHeight = UnityEngine.Screen.height;

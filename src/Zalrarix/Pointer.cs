@@ -10,7 +10,7 @@ namespace Zalrarix
         public bool bActAsMouse = false;
         //0 Down, 1 Active, 2 Up
         public int state = 0;
-        public static class State { public const int Down = 0, DOWN = Down; }
+        public static class State { public const int Down = 0; }
         // Target raycasted collider
         public Collider target;
         // True when pointer is actively over target
@@ -114,7 +114,4 @@ namespace Zalrarix
         }
         #endregion
     }
-
-    // Pointer state by its older name
-    public static class TouchState { public const int Down = Pointer.State.Down; }
 }

@@ -538,7 +538,7 @@ namespace Zalrarix.TextInputManagers
 			for (int i = 0; i < Input.pointerCount; i++)
 			{
 				var touch = Input.GetPointerByIndex(i);
-				if (touch.state == TouchState.Down)
+				if (touch.state == Pointer.State.Down)
 				{
 					Instance().SetInput(null);
 					return;

@@ -108,7 +108,7 @@ public class Scrollpane : MonoBehaviour
 		
 		if(_pointer != null)
 		{
-			if(dragging == false || _pointer.state == Pointer.State.DOWN)
+			if(dragging == false || _pointer.state == Pointer.State.Down)
 			{
 				dragging = true;
 				pointerPosition.x = _pointer.position.x;
