@@ -117,7 +117,7 @@ namespace Zalrarix
                     }
                     if (pointer.bActAsMouse)
                     {
-                        return (pointer.state == 0); // down state
+                        return (pointer.state == Pointer.State.Down); // down state
                     }
                 }
 
@@ -619,7 +619,7 @@ namespace Zalrarix
                 // Raycast scene
                 if (pointer.state < 2)
                 {
-                    if (pointer.state == 0 && !bPerformanceMode)
+                    if (pointer.state == Pointer.State.Down && !bPerformanceMode)
                     {
                         pointer.target = GetPointerTarget(pointer, true);
                     }
@@ -627,7 +627,7 @@ namespace Zalrarix
                     if (pointer.target != null)
                     {
                         // Store over state
-                        bool bOver = (pointer.state == 0 || GetPointerTarget(pointer, false) == pointer.target);
+                        bool bOver = (pointer.state == Pointer.State.Down || GetPointerTarget(pointer, false) == pointer.target);
 
                         // Send over events
                         if (pointer.bOver != bOver)
@@ -645,7 +645,7 @@ namespace Zalrarix
                         pointer.bOver = bOver;
 
                         // On pointer down, send event
-                        if (pointer.state == 0)
+                        if (pointer.state == Pointer.State.Down)
                         {
                             pointer.OnPointerDown();
                         }
@@ -713,7 +713,7 @@ namespace Zalrarix
             pointer.fingerId = 0;
             pointer.position = Vector2.zero;
             pointer.bActAsMouse = false;
-            pointer.state = 0;
+            pointer.state = Pointer.State.Down;
             pointer.target = null;
             pointer.bOver = false;
             pointer.bActive = false;
