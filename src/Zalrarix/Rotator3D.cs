@@ -921,8 +921,8 @@ namespace Zalrarix {
 
         float GetRadiusOfEllipseByDegrees(float degrees, float x, float y)
         {
-            float piMultiDegrees = (float)(System.Math.PI / 180) * degrees;
-            float r = Mathf.Sqrt(Mathf.Pow(y * Mathf.Cos(piMultiDegrees), 2) + Mathf.Pow(x * Mathf.Sin(piMultiDegrees), 2));
+            float radians = Mathf.Deg2Rad * degrees;
+            float r = Mathf.Sqrt(Mathf.Pow(y * Mathf.Cos(radians), 2) + Mathf.Pow(x * Mathf.Sin(radians), 2));
             if(r == 0f) {
                 return x;
             }
