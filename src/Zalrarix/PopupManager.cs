@@ -44,7 +44,7 @@ namespace Zalrarix
 				Instance();
 			}
 			
-			GameObject popup = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load(path, typeof(GameObject)) as GameObject, instance.transform) as GameObject;
+			GameObject popup = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load(path, typeof(GameObject)) as GameObject, instance.transform);
 			
 			SetPopupLocalPositionByIndex(popup, instance.popups.Count);
 			popup.transform.localRotation = Quaternion.identity;

@@ -262,7 +262,7 @@ namespace Zalrarix {
                     }
 				}
 
-                float aspectMulti = defaultAspect / (float)deviceAspect;
+                float aspectMulti = defaultAspect / deviceAspect;
 
                 if(bPerpendicularAxisInput) {
                     panVelocity.y = (touchPosition.x - touchPositionPrevious.x) * aspectMulti * panVelocityDragMultiplierX;
@@ -803,7 +803,7 @@ namespace Zalrarix {
 
                 distanceUsed = GetRadiusOfEllipseByDegrees(GetCalculatedDegreesClampedAxisX(), distanceUsed, distanceUsed * ellipse_Local);
             }
-            return (Vector3)focusPosition - rotation * Vector3.forward * distanceUsed;
+            return focusPosition - rotation * Vector3.forward * distanceUsed;
         }
 
         float GetCalculatedDegreesClampedAxisX() {

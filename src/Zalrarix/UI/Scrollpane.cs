@@ -213,7 +213,7 @@ public class Scrollpane : MonoBehaviour
 				
 				unlockDist *= orthographicScale;
 				
-				float deadzonePixels = (1.0f/45.0f) * deadzoneScale * (float)length;
+				float deadzonePixels = (1.0f/45.0f) * deadzoneScale * length;
 				
 				if(unlockDist >= deadzonePixels)
 				{

@@ -108,7 +108,7 @@ namespace Zalrarix.UI
 							size = Screen.width * 0.5f;
 						}
 						float factor = 1f / 45f;
-						float dragDistance = factor * (float)size;
+						float dragDistance = factor * size;
 
 						if(Mathf.Abs(value) > dragDistance)
 						{
