@@ -569,17 +569,17 @@ namespace Zalrarix
 
 			{
 				Vector3 pointerPosition;
-				Vector3 initialPosition;//used for first mouse click
+				Vector3 secondPointerPosition;//used for first mouse click
 				pointerPosition = Vector3.zero;
-				initialPosition = Vector3.zero;//used for first mouse click
+				secondPointerPosition = Vector3.zero;//used for first mouse click
 
 				//check inputs for zoom
 				if (bEnableInput && Input.ArePointersEnabled())
 				{
 					if (UnityEngine.Input.touchCount > 0)
 					{
-						bool skipTouchTest = bWasZooming;
-						if (!skipTouchTest)
+						bool canZoom = bWasZooming;
+						if (!canZoom)
 						{
 							// With buttons, finger one is the pan finger. Finger two must be
 							// another pointer that went down this frame inside the camera's
@@ -591,16 +591,16 @@ namespace Zalrarix
 									if (HasPointer())
 									{
 										fingerId1 = pointerId;
-										skipTouchTest = true;
+										canZoom = true;
 									}
 								} else if (button.GetPressing())
 								{
 									fingerId1 = Input.GetPointerByTargetTransform(button.transform).fingerId;
-									skipTouchTest = true;
+									canZoom = true;
 								}
-								if (skipTouchTest)
+								if (canZoom)
 								{
-									skipTouchTest = false;
+									canZoom = false;
 									//finger2
 									for (int i = 0; i < Input.pointerCount; i++)
 									{
@@ -619,7 +619,7 @@ namespace Zalrarix
 												continue;
 											}
 											fingerId2 = touch.fingerId;
-											skipTouchTest = true;
+											canZoom = true;
 											break;
 										}
 									}
@@ -629,10 +629,10 @@ namespace Zalrarix
 							{
 								fingerId1 = UnityEngine.Input.GetTouch(0).fingerId;
 								fingerId2 = UnityEngine.Input.GetTouch(1).fingerId;
-								skipTouchTest = true;
+								canZoom = true;
 							}
 						}
-						if (skipTouchTest)
+						if (canZoom)
 						{
 							int pointersFound = 0;
 							for (int i = 0; i < Input.pointerCount; i++)
@@ -645,7 +645,7 @@ namespace Zalrarix
 								}
 								if (touch.fingerId == fingerId2)
 								{
-									initialPosition = touch.position;
+									secondPointerPosition = touch.position;
 									pointersFound++;
 								}
 							}
@@ -683,9 +683,9 @@ namespace Zalrarix
 							pointerPosition = UnityEngine.Input.mousePosition;
 							float screenWidth = UnityEngine.Screen.width;
 							float screenHeight = UnityEngine.Screen.height;
-							initialPosition = new Vector2(screenWidth * cam3D.rect.x + (screenWidth * cam3D.rect.width) * 0.5f, screenHeight * cam3D.rect.y + (screenHeight * cam3D.rect.height) * 0.5f);
-							initialPosition.x += (initialPosition.x - pointerPosition.x);
-							initialPosition.y += (initialPosition.y - pointerPosition.y);
+							secondPointerPosition = new Vector2(screenWidth * cam3D.rect.x + (screenWidth * cam3D.rect.width) * 0.5f, screenHeight * cam3D.rect.y + (screenHeight * cam3D.rect.height) * 0.5f);
+							secondPointerPosition.x += (secondPointerPosition.x - pointerPosition.x);
+							secondPointerPosition.y += (secondPointerPosition.y - pointerPosition.y);
 							zooming = true;
 						}
 					}
@@ -747,12 +747,12 @@ namespace Zalrarix
 				}
 
 				//zooming loop
-				float zoomScale = Vector2.Distance(pointerPosition, initialPosition) * 0.5f;
+				float pinchDistance = Vector2.Distance(pointerPosition, secondPointerPosition) * 0.5f;
 				// On the first pinch frame the baseline is set so the ratio is 1, and button
 				// targets let go of their pointers.
 				if (!bWasZooming)
 				{
-					previousPinchDistance = zoomScale;
+					previousPinchDistance = pinchDistance;
 					ReleasePointerTargets();
 				}
 
@@ -762,10 +762,10 @@ namespace Zalrarix
 				{
 					// With a previous value of 100 and a current value of 110, the ratio is 1.1
 					// and newChange is -0.1, so zoom rises by 0.1.
-					ratioDelta = zoomScale / previousPinchDistance;
+					ratioDelta = pinchDistance / previousPinchDistance;
 				}
-				previousPinchDistance = zoomScale;
-				pinchScreenPoint = pointerPosition + (initialPosition - pointerPosition) * 0.5f;
+				previousPinchDistance = pinchDistance;
+				pinchScreenPoint = pointerPosition + (secondPointerPosition - pointerPosition) * 0.5f;
 
 				float newChange = 1.0f - ratioDelta;
 				zoom -= newChange;
