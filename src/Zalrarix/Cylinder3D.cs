@@ -839,9 +839,8 @@ namespace Zalrarix
 			// The camera's offset above the focus along its own up axis.
 			float centerPositionY = -localPosition.y;
 
-			float adjustedHeight = frustumHeight;
-			float frusTop = centerPositionY + adjustedHeight * 0.5f;
-			float frusBottom = frusTop - adjustedHeight;
+			float frusTop = centerPositionY + frustumHeight * 0.5f;
+			float frusBottom = frusTop - frustumHeight;
 			float halfHeight = this.objHeight * 0.5f;
 			float topTail = halfHeight;
 			float bottomTail = -halfHeight;
@@ -1085,10 +1084,9 @@ namespace Zalrarix
 			// forward axis, shifted along its up axis by minus localPositionY. A default distance
 			// of 4 at zoom 2 puts it 2 units back; zoom below 0.0001 puts it at distance 0.
 			Vector3 localPosition = new Vector3(0, localPositionY, defaultCameraDistance);
-			float _zoomSafe = _zoom;
-			if (_zoomSafe >= 0.0001f)
+			if (_zoom >= 0.0001f)
 			{
-				localPosition.z *= 1 / _zoomSafe;
+				localPosition.z *= 1 / _zoom;
 			} else
 			{
 				localPosition.z = 0;
