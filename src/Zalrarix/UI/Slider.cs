@@ -106,14 +106,14 @@ namespace Zalrarix.UI
 				offsetFromPointerPosition = transform.position - worldPoint;
 			}
 
-			Vector3 xc = worldPoint + offsetFromPointerPosition;
+			Vector3 position = worldPoint + offsetFromPointerPosition;
 			if(axis == Axis.Horizontal)
 			{
-				transform.position = new Vector3(xc.x, startPosition.y, startPosition.z);
+				transform.position = new Vector3(position.x, startPosition.y, startPosition.z);
 			}
 			else
 			{
-				transform.position = new Vector3(startPosition.x, xc.y, startPosition.z);
+				transform.position = new Vector3(startPosition.x, position.y, startPosition.z);
 			}
 
 			if(bCalibrate == true)
@@ -121,36 +121,36 @@ namespace Zalrarix.UI
 				return;
 			}
 
-			xc = transform.position;
+			position = transform.position;
 			float min = GetMin();
 			float max = GetMax();
 			if(axis == Axis.Horizontal)
 			{
-				if(xc.x < min)
+				if(position.x < min)
 				{
-					xc.x = min;
+					position.x = min;
 					bCalibrate = true;
 				}
-				if(xc.x > max)
+				if(position.x > max)
 				{
-					xc.x = max;
+					position.x = max;
 					bCalibrate = true;
 				}
 			}
 			else
 			{
-				if(xc.y < min)
+				if(position.y < min)
 				{
-					xc.y = min;
+					position.y = min;
 					bCalibrate = true;
 				}
-				if(xc.y > max)
+				if(position.y > max)
 				{
-					xc.y = max;
+					position.y = max;
 					bCalibrate = true;
 				}
 			}
-			transform.position = new Vector3(xc.x, xc.y, startPosition.z);
+			transform.position = new Vector3(position.x, position.y, startPosition.z);
 
 			if(bCalibrate == true)
 			{
@@ -198,17 +198,17 @@ namespace Zalrarix.UI
 
 		public float GetPercent()
 		{
-			float xc = 0f;
+			float offset = 0f;
 			if(axis == Axis.Horizontal)
 			{
-				xc = this.transform.position.x - GetMin();
+				offset = this.transform.position.x - GetMin();
 			}
 			else
 			{
-				xc = GetMax() - this.transform.position.y;
+				offset = GetMax() - this.transform.position.y;
 			}
-			if(xc < 0.0001f) { return 0f; }
-			return xc / distance;
+			if(offset < 0.0001f) { return 0f; }
+			return offset / distance;
 		}
 
 		public void SetPercent(float value)
