@@ -399,9 +399,9 @@ namespace Zalrarix.UI
 			if( !bSubInteractive ) { OnZalrarixPointerUp(); }
 		}
 
-		public virtual void SetSelected( bool boolean )
+		public virtual void SetSelected( bool bValue )
 		{
-			selected = boolean;
+			selected = bValue;
 			if( selected ) {
 				over = false;
 				pressing = false;

@@ -72,10 +72,10 @@ namespace Zalrarix.UI
 			base.OnZalrarixPointerUpAsButton();
 		}
 
-		public override void SetSelected(bool boolean)
+		public override void SetSelected(bool bValue)
 		{
 			ResetPointerEnterDelay();
-			base.SetSelected(boolean);
+			base.SetSelected(bValue);
 		}
 
 		void ResetPointerEnterDelay()
