@@ -162,7 +162,7 @@ namespace Zalrarix.Pathfinding
 				return;
 			}
 
-			bool bCalculateSucess = false;
+			bool bCalculateSuccess = false;
 			Node currentNode = null;
 			
 			List<Node> openList = new List<Node>();
@@ -207,7 +207,7 @@ namespace Zalrarix.Pathfinding
 				{
 					if (currentNode.column == column2)
 					{
-						bCalculateSucess = true;
+						bCalculateSuccess = true;
 						break;
 					}
 				}
@@ -355,7 +355,7 @@ namespace Zalrarix.Pathfinding
 				}
 			}
 			
-			if (bCalculateSucess)
+			if (bCalculateSuccess)
 			{
 				// The goal was the last node added to the closed list before the loop broke, so
 				// the walk back through parents starts there and stops at the start cell.
