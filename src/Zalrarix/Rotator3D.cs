@@ -262,7 +262,7 @@ namespace Zalrarix {
                     }
 				}
 
-                float aspectMulti = defaultAspect / (float)deviceAspect;
+                float aspectMulti = defaultAspect / deviceAspect;
 
                 if(bPerpendicularAxisInput) {
                     panVelocity.y = (touchPosition.x - touchPositionPrevious.x) * aspectMulti * panVelocityDragMultiplierX;
@@ -803,7 +803,7 @@ namespace Zalrarix {
 
                 distanceUsed = GetRadiusOfEllipseByDegrees(GetCalculatedDegreesClampedAxisX(), distanceUsed, distanceUsed * ellipse_Local);
             }
-            return (Vector3)focusPosition - rotation * Vector3.forward * distanceUsed;
+            return focusPosition - rotation * Vector3.forward * distanceUsed;
         }
 
         float GetCalculatedDegreesClampedAxisX() {
@@ -921,8 +921,8 @@ namespace Zalrarix {
 
         float GetRadiusOfEllipseByDegrees(float degrees, float x, float y)
         {
-            float piMultiDegrees = (float)(System.Math.PI / 180) * degrees;
-            float r = Mathf.Sqrt(Mathf.Pow(y * Mathf.Cos(piMultiDegrees), 2) + Mathf.Pow(x * Mathf.Sin(piMultiDegrees), 2));
+            float radians = Mathf.Deg2Rad * degrees;
+            float r = Mathf.Sqrt(Mathf.Pow(y * Mathf.Cos(radians), 2) + Mathf.Pow(x * Mathf.Sin(radians), 2));
             if(r == 0f) {
                 return x;
             }

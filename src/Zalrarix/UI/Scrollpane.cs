@@ -108,7 +108,7 @@ public class Scrollpane : MonoBehaviour
 		
 		if(_pointer != null)
 		{
-			if(dragging == false || _pointer.state == Pointer.State.DOWN)
+			if(dragging == false || _pointer.state == Pointer.State.Down)
 			{
 				dragging = true;
 				pointerPosition.x = _pointer.position.x;
@@ -213,7 +213,7 @@ public class Scrollpane : MonoBehaviour
 				
 				unlockDist *= orthographicScale;
 				
-				float deadzonePixels = (1.0f/45.0f) * deadzoneScale * (float)length;
+				float deadzonePixels = (1.0f/45.0f) * deadzoneScale * length;
 				
 				if(unlockDist >= deadzonePixels)
 				{
