@@ -426,7 +426,7 @@ namespace SimpleJSON
         {
             // An array tag byte, the item count, then each item's own serialization.
             aWriter.Write((byte)JSONBinaryTag.Array);
-            aWriter.Write((int)m_List.Count);
+            aWriter.Write(m_List.Count);
             foreach (JSONNode N in m_List)
                 N.Serialize(aWriter);
         }

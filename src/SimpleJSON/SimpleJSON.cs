@@ -167,7 +167,7 @@ namespace SimpleJSON
             // child's own recursive serialization, so a reader must consume them in exactly this
             // order.
             aWriter.Write((byte)JSONBinaryTag.Class);
-            aWriter.Write((int)m_Dict.Count);
+            aWriter.Write(m_Dict.Count);
             foreach (string K in m_Dict.Keys)
             {
                 aWriter.Write(K);
