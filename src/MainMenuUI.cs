@@ -42,7 +42,7 @@ public class MainMenuUI : MonoBehaviour
 
         DontDestroyOnLoad(gameObject);
 
-        float aspectRatio = (float)Screen.width / (float)Screen.height;
+        float aspectRatio = (float)Screen.width / Screen.height;
 
         screenWidth = 1024;
         screenHeight = screenWidth / aspectRatio;
