@@ -79,8 +79,7 @@ public class AnimSliderPartDeux : MonoBehaviour
     public void HandlePress()
     {
         Messenger.Broadcast<bool>("Camera Enabled", false);
-        Vector3 tempScale = new Vector3(handleStartScale.x * 1.5f, handleStartScale.y * 1.5f, 1f);
-        handle.transform.localScale = tempScale;
+        handle.transform.localScale = new Vector3(handleStartScale.x * 1.5f, handleStartScale.y * 1.5f, 1f);
         PauseAnim();
     }
 
