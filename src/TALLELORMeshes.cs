@@ -116,22 +116,20 @@ public class TALLELORMeshes : MonoBehaviour
 
         fromObj.SetActive(true);
 
-        List<GameObject> temp = new List<GameObject>();
         // Both hierarchies are activated before their children are gathered, so the transition
         // gets visible objects.
-        temp = GetNestedMeshRenderers(fromObj.transform).Select(x => x.gameObject).ToList();
+        List<GameObject> fromDescendants = GetNestedMeshRenderers(fromObj.transform).Select(x => x.gameObject).ToList();
 
         GetNestedMeshRenderers(fromObj.transform).ForEach(x => x.gameObject.SetActive(true));
 
 
         toObj.SetActive(true);
 
-        List<GameObject> temp2 = new List<GameObject>();
-        temp2 = GetNestedMeshRenderers(toObj.transform).Select(x => x.gameObject).ToList();
+        List<GameObject> toDescendants = GetNestedMeshRenderers(toObj.transform).Select(x => x.gameObject).ToList();
 
         GetNestedMeshRenderers(toObj.transform).ForEach(x => x.gameObject.SetActive(true));
 
-        transitionObjectManager.TransitionTo(temp, temp2, transitionObjectManager.DefaultTransitionMaterial, transitionObjectManager.DefaultTransitionTime);
+        transitionObjectManager.TransitionTo(fromDescendants, toDescendants, transitionObjectManager.DefaultTransitionMaterial, transitionObjectManager.DefaultTransitionTime);
     }
 
     /// <summary>
@@ -140,18 +138,18 @@ public class TALLELORMeshes : MonoBehaviour
     /// </summary>
     private List<Transform> GetNestedMeshRenderers(Transform baseObj)
     {
-        List<Transform> temp = new List<Transform>();
+        List<Transform> descendants = new List<Transform>();
 
         foreach (Transform child in baseObj)
         {
             if (child.childCount > 0)
             {
-                temp.AddRange(GetNestedMeshRenderers(child));
+                descendants.AddRange(GetNestedMeshRenderers(child));
             }
-            temp.Add(child);
+            descendants.Add(child);
         }
 
-        return temp;
+        return descendants;
     }
 
     private void displayPartInfo(GameObject partClicked)
