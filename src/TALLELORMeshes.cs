@@ -118,25 +118,25 @@ public class TALLELORMeshes : MonoBehaviour
 
         // Both hierarchies are activated before their children are gathered, so the transition
         // gets visible objects.
-        List<GameObject> fromDescendants = GetNestedMeshRenderers(fromObj.transform).Select(x => x.gameObject).ToList();
+        List<GameObject> fromDescendants = GetNestedTransforms(fromObj.transform).Select(x => x.gameObject).ToList();
 
-        GetNestedMeshRenderers(fromObj.transform).ForEach(x => x.gameObject.SetActive(true));
+        GetNestedTransforms(fromObj.transform).ForEach(x => x.gameObject.SetActive(true));
 
 
         toObj.SetActive(true);
 
-        List<GameObject> toDescendants = GetNestedMeshRenderers(toObj.transform).Select(x => x.gameObject).ToList();
+        List<GameObject> toDescendants = GetNestedTransforms(toObj.transform).Select(x => x.gameObject).ToList();
 
-        GetNestedMeshRenderers(toObj.transform).ForEach(x => x.gameObject.SetActive(true));
+        GetNestedTransforms(toObj.transform).ForEach(x => x.gameObject.SetActive(true));
 
         transitionObjectManager.TransitionTo(fromDescendants, toDescendants, transitionObjectManager.DefaultTransitionMaterial, transitionObjectManager.DefaultTransitionTime);
     }
 
     /// <summary>
-    /// Depth-first collection of every descendant Transform, not only those with MeshRenderers; a
-    /// child's descendants are added before the child itself.
+    /// Depth-first collection of every descendant Transform, whether or not it has a MeshRenderer;
+    /// a child's descendants are added before the child itself.
     /// </summary>
-    private List<Transform> GetNestedMeshRenderers(Transform baseObj)
+    private List<Transform> GetNestedTransforms(Transform baseObj)
     {
         List<Transform> descendants = new List<Transform>();
 
@@ -144,7 +144,7 @@ public class TALLELORMeshes : MonoBehaviour
         {
             if (child.childCount > 0)
             {
-                descendants.AddRange(GetNestedMeshRenderers(child));
+                descendants.AddRange(GetNestedTransforms(child));
             }
             descendants.Add(child);
         }
