@@ -175,9 +175,9 @@ public class MainMenuGridCell : MonoBehaviour
 
     public void ReverseBlockerMode(float delay)
     {
-        float _delay = Random.Range(0f, .3f);
+        float randomDelay = Random.Range(0f, .3f);
 
-        blocker.ReverseBlockMode(delay + _delay);
+        blocker.ReverseBlockMode(delay + randomDelay);
 
         iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", .5, "delay", delay, "easetype", iTween.EaseType.easeInOutCubic, "onupdate", "UpdateTextRect"));
     }
@@ -193,9 +193,9 @@ public class MainMenuGridCell : MonoBehaviour
 
     public void ReverseSelectionMode(float delay)
     {
-        float _delay = Random.Range(0f, .3f);
+        float randomDelay = Random.Range(0f, .3f);
 
-        blocker.ReverseSelectionMode(delay + _delay);
+        blocker.ReverseSelectionMode(delay + randomDelay);
 
         iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", 1, "time", .5, "delay", delay, "easetype", iTween.EaseType.easeInOutCubic, "onupdate", "UpdateTextRect"));
     }
