@@ -107,13 +107,13 @@ public class PartFunctionality : MonoBehaviour
             clickedObjects = new GameObject[parts.Length];
             for (int i = 0; i < parts.Length; i++)
             {
-                GameObject temp = GameObject.Find(parts[i]);
-                clickedObjects[i] = temp;
+                GameObject partObject = GameObject.Find(parts[i]);
+                clickedObjects[i] = partObject;
                 // Each read of Renderer.materials returns a new array, so the stored array keeps
                 // the originals while the next read is overwritten.
-                oldMaterialsArray.Add(temp.GetComponent<Renderer>().materials);
-                Material[] materials = temp.GetComponent<Renderer>().materials;
-                temp.GetComponent<Renderer>().materials = SelectCurrentPart(materials);
+                oldMaterialsArray.Add(partObject.GetComponent<Renderer>().materials);
+                Material[] materials = partObject.GetComponent<Renderer>().materials;
+                partObject.GetComponent<Renderer>().materials = SelectCurrentPart(materials);
             }
         }
         else if(focusObj != null)
