@@ -31,7 +31,7 @@ public class TwoPostUIManager : MonoBehaviour
         for (int i = 0; i < unclickedButtons.Length; i++)
         {
             Transform t = unclickedButtons[i].transform;
-            icons[i] = t.GetComponent<Image>();;
+            icons[i] = t.GetComponent<Image>();
             labels[i] = t.GetComponentInChildren<TextMeshProUGUI>();
         }
         Invoke("DelayedInit", .2f);
