@@ -54,12 +54,12 @@ public class CamFocusObject : MonoBehaviour
         {
             vcam.enabled = false;
         }
-        GameObject tempObj = new GameObject("focusTarget");
+        GameObject focusTarget = new GameObject("focusTarget");
         Renderer rend = GetComponent<Renderer>();
-        tempObj.transform.position = rend.bounds.center;
-        tempObj.transform.SetParent(this.transform);
-        tempObj.transform.rotation = transform.rotation;
-        overrideTarget = tempObj.transform;
+        focusTarget.transform.position = rend.bounds.center;
+        focusTarget.transform.SetParent(this.transform);
+        focusTarget.transform.rotation = transform.rotation;
+        overrideTarget = focusTarget.transform;
 
         if (isMultiObject)
         {
