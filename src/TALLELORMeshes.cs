@@ -116,42 +116,40 @@ public class TALLELORMeshes : MonoBehaviour
 
         fromObj.SetActive(true);
 
-        List<GameObject> temp = new List<GameObject>();
         // Both hierarchies are activated before their children are gathered, so the transition
         // gets visible objects.
-        temp = GetNestedMeshRenderers(fromObj.transform).Select(x => x.gameObject).ToList();
+        List<GameObject> fromDescendants = GetNestedTransforms(fromObj.transform).Select(x => x.gameObject).ToList();
 
-        GetNestedMeshRenderers(fromObj.transform).ForEach(x => x.gameObject.SetActive(true));
+        GetNestedTransforms(fromObj.transform).ForEach(x => x.gameObject.SetActive(true));
 
 
         toObj.SetActive(true);
 
-        List<GameObject> temp2 = new List<GameObject>();
-        temp2 = GetNestedMeshRenderers(toObj.transform).Select(x => x.gameObject).ToList();
+        List<GameObject> toDescendants = GetNestedTransforms(toObj.transform).Select(x => x.gameObject).ToList();
 
-        GetNestedMeshRenderers(toObj.transform).ForEach(x => x.gameObject.SetActive(true));
+        GetNestedTransforms(toObj.transform).ForEach(x => x.gameObject.SetActive(true));
 
-        transitionObjectManager.TransitionTo(temp, temp2, transitionObjectManager.DefaultTransitionMaterial, transitionObjectManager.DefaultTransitionTime);
+        transitionObjectManager.TransitionTo(fromDescendants, toDescendants, transitionObjectManager.DefaultTransitionMaterial, transitionObjectManager.DefaultTransitionTime);
     }
 
     /// <summary>
-    /// Depth-first collection of every descendant Transform, not only those with MeshRenderers; a
-    /// child's descendants are added before the child itself.
+    /// Depth-first collection of every descendant Transform, whether or not it has a MeshRenderer;
+    /// a child's descendants are added before the child itself.
     /// </summary>
-    private List<Transform> GetNestedMeshRenderers(Transform baseObj)
+    private List<Transform> GetNestedTransforms(Transform baseObj)
     {
-        List<Transform> temp = new List<Transform>();
+        List<Transform> descendants = new List<Transform>();
 
         foreach (Transform child in baseObj)
         {
             if (child.childCount > 0)
             {
-                temp.AddRange(GetNestedMeshRenderers(child));
+                descendants.AddRange(GetNestedTransforms(child));
             }
-            temp.Add(child);
+            descendants.Add(child);
         }
 
-        return temp;
+        return descendants;
     }
 
     private void displayPartInfo(GameObject partClicked)
