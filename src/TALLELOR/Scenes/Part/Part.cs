@@ -127,7 +127,7 @@ namespace TALLELOR
 
                         cameraData = partData["CameraData"];
 
-                        state = 3;
+                        state = State.INFO;
                         StateChangedInt();
                         modelTransform.localPosition = endTransitionPos;
                     }
@@ -148,7 +148,7 @@ namespace TALLELOR
                 private void OnClickBtnPart(ClickablePart part)
                 {
                     if (explosionPart.gameObject.activeSelf &&
-                            state == 1 &&
+                            state == State.PARTS &&
                             transitionModel.timeAnimation.IsAnimating() == false &&
                             explosionPart.timeAnimation.IsAnimating() == false)
                     {
@@ -172,7 +172,7 @@ namespace TALLELOR
                     if (xrayAnimation == null || transitionModel == null)
                         return;
 
-                    if (state == 3)
+                    if (state == State.INFO)
                         return;
 
                     if (explosionPart.gameObject.activeSelf && explosionPart.timeAnimation.GetDirection() == 1)
@@ -189,7 +189,7 @@ namespace TALLELOR
                         transitionModel.SetDirection(-1, false);
                     }
 
-                    state = 3;
+                    state = State.INFO;
                     StateChangedInt();
                 }
 
@@ -198,7 +198,7 @@ namespace TALLELOR
                     if (xrayAnimation == null || transitionModel == null)
                         return;
 
-                    if (state == 0)
+                    if (state == State.IDLE)
                         return;
 
                     if (explosionPart.gameObject.activeSelf && explosionPart.timeAnimation.GetDirection() == 1)
@@ -215,7 +215,7 @@ namespace TALLELOR
                         transitionModel.SetDirection(-1, false);
                     }
 
-                    state = 0;
+                    state = State.IDLE;
                     StateChangedInt();
                 }
 
@@ -224,7 +224,7 @@ namespace TALLELOR
                     if (xrayAnimation == null || transitionModel == null)
                         return;
 
-                    if (state == 1)
+                    if (state == State.PARTS)
                         return;
 
                     if (xrayAnimation.gameObject.activeSelf)
@@ -241,7 +241,7 @@ namespace TALLELOR
                         SetExplodeDirection(1, false, 1f);
                     }
 
-                    state = 1;
+                    state = State.PARTS;
                     StateChangedInt();
                 }
 
@@ -250,7 +250,7 @@ namespace TALLELOR
                     if (xrayAnimation == null || transitionModel == null)
                         return;
 
-                    if (state == 2)
+                    if (state == State.FLOW)
                         return;
 
                     if(explosionPart.gameObject.activeSelf && explosionPart.timeAnimation.GetDirection() == 1)
@@ -263,7 +263,7 @@ namespace TALLELOR
                         xrayAnimation.Stop(strFunction);
                     }
 
-                    state = 2;
+                    state = State.FLOW;
                     StateChangedInt();
                 }
 
@@ -272,7 +272,7 @@ namespace TALLELOR
                     if (xrayAnimation == null || transitionModel == null)
                         return;
 
-                    if (state == 0 || state == 3)
+                    if (state == State.IDLE || state == State.INFO)
                     {
                         if (transitionModel.timeAnimation.GetDirection() == 1)
                         {
@@ -284,7 +284,7 @@ namespace TALLELOR
                         }
                     }
 
-                    if (state == 1)
+                    if (state == State.PARTS)
                     {
                         if (transitionModel.timeAnimation.GetDirection() == 1)
                         {
@@ -299,7 +299,7 @@ namespace TALLELOR
                         }
                     }
 
-                    if (state == 2)
+                    if (state == State.FLOW)
                     {
                         if (transitionModel.timeAnimation.GetDirection() == 1)
                         {
@@ -337,13 +337,13 @@ namespace TALLELOR
                 {
                     JSONNode state = null;
 
-                    if (this.state == 0)
+                    if (this.state == State.IDLE)
                         state = cameraData["Home"];
-                    if (this.state == 1)
+                    if (this.state == State.PARTS)
                         state = cameraData["Explode"];
-                    if (this.state == 2)
+                    if (this.state == State.FLOW)
                         state = cameraData["Xray"];
-                    if (this.state == 3)
+                    if (this.state == State.INFO)
                         state = cameraData["Info"];
 
                     if(state != null)
@@ -362,7 +362,7 @@ namespace TALLELOR
                         lastClickedPart = null;
                     }
 
-                    rotator.bRotateAroundAxisY = this.state == 3 ? false : true;
+                    rotator.bRotateAroundAxisY = this.state == State.INFO ? false : true;
 
                     if (StateChanged != null)
                         StateChanged();
@@ -415,7 +415,7 @@ namespace TALLELOR
                             modelTransform.localPosition = Vector3.Lerp(modelTransform.localPosition, pos, Time.deltaTime * 3);
                         }
 
-                        if (state == 3)
+                        if (state == State.INFO)
                             rotator.transform.localRotation = Quaternion.Lerp(rotator.transform.localRotation, Quaternion.identity, Time.deltaTime * 3);
                     }
                 }
