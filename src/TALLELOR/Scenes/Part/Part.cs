@@ -362,7 +362,7 @@ namespace TALLELOR
                         lastClickedPart = null;
                     }
 
-                    rotator.bRotateAroundAxisY = this.state == State.INFO ? false : true;
+                    rotator.bRotateAroundAxisY = this.state != State.INFO;
 
                     if (StateChanged != null)
                         StateChanged();
