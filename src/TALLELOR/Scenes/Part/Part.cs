@@ -335,23 +335,23 @@ namespace TALLELOR
 
                 protected virtual void StateChangedInt()
                 {
-                    JSONNode state = null;
+                    JSONNode stateCameraData = null;
 
                     if (this.state == State.IDLE)
-                        state = cameraData["Home"];
+                        stateCameraData = cameraData["Home"];
                     if (this.state == State.PARTS)
-                        state = cameraData["Explode"];
+                        stateCameraData = cameraData["Explode"];
                     if (this.state == State.FLOW)
-                        state = cameraData["Xray"];
+                        stateCameraData = cameraData["Xray"];
                     if (this.state == State.INFO)
-                        state = cameraData["Info"];
+                        stateCameraData = cameraData["Info"];
 
-                    if(state != null)
+                    if(stateCameraData != null)
                     {
-                        rotator.minZoom = state["ZoomMin"].AsFloat;
-                        rotator.maxZoom = state["ZoomMax"].AsFloat;
+                        rotator.minZoom = stateCameraData["ZoomMin"].AsFloat;
+                        rotator.maxZoom = stateCameraData["ZoomMax"].AsFloat;
 
-                        Vector3 pos = new Vector3(state["Position"]["x"].AsFloat, state["Position"]["y"].AsFloat, state["Position"]["z"].AsFloat);
+                        Vector3 pos = new Vector3(stateCameraData["Position"]["x"].AsFloat, stateCameraData["Position"]["y"].AsFloat, stateCameraData["Position"]["z"].AsFloat);
 
                         endTransitionPos = pos;
                     }                    
@@ -384,7 +384,7 @@ namespace TALLELOR
                     return null;
                 }
 
-                Vector3 bc = Vector3.zero;
+                Vector3 boundsCenter = Vector3.zero;
 
                 protected virtual void Update()
                 {
@@ -401,7 +401,7 @@ namespace TALLELOR
                         }
                         else
                         {
-                            bc = lastClickedPart.GetBoundsCenter();
+                            boundsCenter = lastClickedPart.GetBoundsCenter();
 
                             Vector3 point = rotator.transform.InverseTransformPoint(lastClickedPart.GetBoundsCenter());
                             Vector3 orig = modelTransform.localPosition;
