@@ -125,7 +125,7 @@ namespace TALLELOR
 
                         rotator.Init();
 
-                        cameraData = partData["CameraData"];
+                        cameraData = partData[strCameraData];
 
                         state = State.INFO;
                         StateChangedInt();
