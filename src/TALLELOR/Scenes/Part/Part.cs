@@ -351,9 +351,7 @@ namespace TALLELOR
                         rotator.minZoom = stateCameraData["ZoomMin"].AsFloat;
                         rotator.maxZoom = stateCameraData["ZoomMax"].AsFloat;
 
-                        Vector3 pos = new Vector3(stateCameraData["Position"]["x"].AsFloat, stateCameraData["Position"]["y"].AsFloat, stateCameraData["Position"]["z"].AsFloat);
-
-                        endTransitionPos = pos;
+                        endTransitionPos = new Vector3(stateCameraData["Position"]["x"].AsFloat, stateCameraData["Position"]["y"].AsFloat, stateCameraData["Position"]["z"].AsFloat);
                     }                    
 
                     if (lastClickedPart != null)
