@@ -83,7 +83,7 @@ namespace TALLELOR
                     return center;
                 }
 
-                public void SetSlected(bool bSelected, bool bUpdateMultiMeshes = false)
+                public void SetSelected(bool bSelected, bool bUpdateMultiMeshes = false)
                 {
                     if (this.bSelected == bSelected)
                         return;
@@ -106,7 +106,7 @@ namespace TALLELOR
                             partManagerRef.clickablePartsByName.TryGetValue(multimeshData[i], out part);
                             
                             if (part != null)
-                                part.SetSlected(bSelected, true);
+                                part.SetSelected(bSelected, true);
                         }
                     }
                 }

@@ -153,10 +153,10 @@ namespace TALLELOR
                             explosionPart.timeAnimation.IsAnimating() == false)
                     {
                         if (lastClickedPart != null)
-                            lastClickedPart.SetSlected(false);
+                            lastClickedPart.SetSelected(false);
 
                         lastClickedPart = part;
-                        lastClickedPart.SetSlected(true);
+                        lastClickedPart.SetSelected(true);
 
                         if (PartClicked != null)
                             PartClicked(part.gameObject.name);
@@ -356,7 +356,7 @@ namespace TALLELOR
 
                     if (lastClickedPart != null)
                     {
-                        lastClickedPart.SetSlected(false);
+                        lastClickedPart.SetSelected(false);
                         lastClickedPart = null;
                     }
 
