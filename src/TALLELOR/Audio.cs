@@ -174,7 +174,7 @@ namespace TALLELOR
             if(localPath == preloadClipPath)
             {
                 timeAnimation.SetDirection(-1, false);
-                StartCoroutine(WiatForClipOrAnimationSwapPreloaded());
+                StartCoroutine(WaitForClipOrAnimationSwapPreloaded());
                 return;
             }
 
@@ -273,7 +273,7 @@ namespace TALLELOR
             preloadClip = loader.clip;
         }
         
-        IEnumerator WiatForClipOrAnimationSwapPreloaded()
+        IEnumerator WaitForClipOrAnimationSwapPreloaded()
         {
             // Waits until no load is pending and the source has stopped, which normally means the
             // fade out has completed.
