@@ -131,7 +131,7 @@ namespace TALLELOR
             return btn;
         }
 
-        public static float GetOthographicScaleForZoomUI()
+        public static float GetOrthographicScaleForZoomUI()
         {
             return 0.55f;
         }

@@ -50,7 +50,7 @@ namespace TALLELOR.Scenes.Part.Popups.ModelsZoom
       this.scrollpaneV.SetPointerTargets( new Button[] { this.btnScroll }, true );
       this.scrollpaneV.SetLength( ( this.scrollpaneVContent as RectTransform ).sizeDelta.y, true );
 
-      this.scrollpaneV.orthographicScale = GameInstance.GetOthographicScaleForZoomUI();
+      this.scrollpaneV.orthographicScale = GameInstance.GetOrthographicScaleForZoomUI();
 
       this.btnMoreInformation = this.contentRect.Find( "BtnMoreInformation" ).gameObject.AddComponent<Button>();
       this.btnMoreInformation.unselectOnPointerUp = true;

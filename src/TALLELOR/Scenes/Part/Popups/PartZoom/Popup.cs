@@ -31,7 +31,7 @@ namespace TALLELOR.Scenes.Part.Popups.PartZoom
 			scrollpaneV.Init(Scrollpane.Axis.Vertical, (scrollpaneV.transform as RectTransform).sizeDelta.y, new Transform[] { scrollpaneVContent }, false, true, 0.0f, camera);
 			scrollpaneV.SetPointerTargets(new Button[] { btnScrollV }, true);
 			scrollpaneV.SetLength((scrollpaneVContent as RectTransform).sizeDelta.y, true);
-			scrollpaneV.orthographicScale = GameInstance.GetOthographicScaleForZoomUI();
+			scrollpaneV.orthographicScale = GameInstance.GetOrthographicScaleForZoomUI();
 
 			txtName = scrollpaneVContent.Find("TxtName").GetComponent<TextMeshProUGUI>();
 			txtName.ForceMeshUpdate();
