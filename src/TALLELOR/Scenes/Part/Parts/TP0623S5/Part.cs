@@ -10,8 +10,8 @@ public class Part : TALLELOR.Scenes.Part.Part
 	private string strExplode = "Explode";
 	private string strFlow = "Flow";
 
-	//Two post amination
-	private TwoPostAnimHandler tallelorOldAnimationHanlder;
+	//Two post animation
+	private TwoPostAnimHandler tallelorOldAnimationHandler;
 
 	protected override void Awake()
 	{
@@ -28,28 +28,28 @@ public class Part : TALLELOR.Scenes.Part.Part
 		}
 
 		//Get the two post animation script
-		tallelorOldAnimationHanlder = this.transform.Find("Rotator/AnimHandler").GetComponent<TwoPostAnimHandler>();
+		tallelorOldAnimationHandler = this.transform.Find("Rotator/AnimHandler").GetComponent<TwoPostAnimHandler>();
 
 		PostAwake();
 	}
 
 	public override void SetInfoView()
 	{
-		tallelorOldAnimationHanlder.ClickedOpen();
+		tallelorOldAnimationHandler.ClickedOpen();
 		this.state = STATE_INFO;
 		this.StateChangedInt();
 	}
 
 	public override void SetIdleView()
 	{
-		tallelorOldAnimationHanlder.ClickedOpen();
+		tallelorOldAnimationHandler.ClickedOpen();
 		this.state = STATE_IDLE;
 		this.StateChangedInt();
 	}
 
 	public override void SetFlowView()
 	{
-		tallelorOldAnimationHanlder.ClickedDown();
+		tallelorOldAnimationHandler.ClickedDown();
 		this.state = STATE_FLOW;
 		this.StateChangedInt();
 	}
@@ -67,10 +67,10 @@ public class Part : TALLELOR.Scenes.Part.Part
 		if
 		(
 			this.state == Part.STATE_FLOW &&
-			!tallelorOldAnimationHanlder.IsAnimatingGooLine
+			!tallelorOldAnimationHandler.IsAnimatingGooLine
 		)
 		{
-			tallelorOldAnimationHanlder.ClickedDown();
+			tallelorOldAnimationHandler.ClickedDown();
 		}
 	}
 
