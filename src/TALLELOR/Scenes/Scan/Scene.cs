@@ -227,7 +227,7 @@ namespace TALLELOR
 
                         if(scale < ScreenUtilities.screenSizeInUnits.x)
                         {
-                            float scale2 = (float)cameraView.localScale.y / (float)cameraView.localScale.x * ScreenUtilities.screenSizeInUnits.x;
+                            float scale2 = cameraView.localScale.y / cameraView.localScale.x * ScreenUtilities.screenSizeInUnits.x;
                             cameraView.localScale = new Vector3(ScreenUtilities.screenSizeInUnits.x, scale2);
                         }                        
                     }
@@ -239,7 +239,7 @@ namespace TALLELOR
 
                         if(scale < ScreenUtilities.screenSizeInUnits.y)
                         {
-                            float scale2 = (float)cameraView.localScale.x / (float)cameraView.localScale.y * ScreenUtilities.screenSizeInUnits.y;
+                            float scale2 = cameraView.localScale.x / cameraView.localScale.y * ScreenUtilities.screenSizeInUnits.y;
                             cameraView.localScale = new Vector3(scale2, ScreenUtilities.screenSizeInUnits.y);
                         }                         
                     }
