@@ -12,7 +12,7 @@ namespace TALLELOR
 
             public class Scene : MonoBehaviour
             {
-                // Determine (returnScene) which scene to go back to g.
+                // Determine (returnScene) which scene to go back to.
                 // Landing -> QR -> Back -> Landing.
                 // Part -> QR -> Back -> Part
                 public static string returnScene = "TALLELOR.Scenes.Landing";
