@@ -54,8 +54,7 @@ namespace TALLELOR
 
                 void OnRender()
                 {
-                    float val = timeAnimation.GetNormalizedTime();
-                    imgForeground.fillAmount = val;
+                    imgForeground.fillAmount = timeAnimation.GetNormalizedTime();
                 }
 
                 private void OnAnimationComplete()
