@@ -90,7 +90,7 @@ namespace TALLELOR.UI
                 slider.SetScrollpane(scrollpane);
             }
             
-            if (!!col)
+            if (col)
             {
                 // Presses now arrive through this Button's down message. Because button is set,
                 // Slider.OnZalrarixPointerDown ignores direct pointer events.
