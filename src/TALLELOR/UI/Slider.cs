@@ -140,19 +140,19 @@ namespace TALLELOR.UI
             }
 
 
-            Vector3 planeRotation = Vector3.forward;
-            Plane plane = new Plane(planeRotation, transform.localPosition);
+            Vector3 planeNormal = Vector3.forward;
+            Plane plane = new Plane(planeNormal, transform.localPosition);
             Ray ray;
             ray = cam.ScreenPointToRay(pointer.position);
 
-            float hit;
+            float hitDistance;
 
-            if (!plane.Raycast(ray, out hit))
+            if (!plane.Raycast(ray, out hitDistance))
             {
                 return;
             }
 
-            Vector3 pointInPlane = ray.GetPoint(hit);
+            Vector3 pointInPlane = ray.GetPoint(hitDistance);
 
             // On first contact the offset between thumb and pointer is stored, so the thumb keeps
             // the point where it was grabbed instead of jumping its centre under the pointer.
