@@ -152,8 +152,8 @@ namespace TALLELOR
             }
 
             timeAnimation = gameObject.AddComponent<TimeAnimation>();
-            timeAnimation.AnimationUpdateCallback += new TimeAnimation.AnimationUpdateDelegate(OnAnimationUpdate);
-            timeAnimation.AnimationCompleteCallback += new TimeAnimation.AnimationCompleteDelegate(OnAnimationComplete);
+            timeAnimation.AnimationUpdateCallback += OnAnimationUpdate;
+            timeAnimation.AnimationCompleteCallback += OnAnimationComplete;
             timeAnimation.bUseUnscaledDeltaTime = true;
             // Moves the animation to its silent end at once, so music starts at zero volume.
             timeAnimation.SetDirection(-1, true);

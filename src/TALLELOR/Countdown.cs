@@ -31,9 +31,9 @@ public class Countdown : MonoBehaviour {
         canvas = GetComponent<Canvas>();
         timeAnimation = gameObject.AddComponent<TimeAnimation>();
         timeAnimation.SetLengthInSeconds(4f);
-        timeAnimation.SetDirectionCallback += new TimeAnimation.SetDirectionDelegate(OnSetDirectionInternal);
-        timeAnimation.AnimationCompleteCallback += new TimeAnimation.AnimationCompleteDelegate(OnAnimationCompleteInternal);
-        timeAnimation.AnimationUpdateCallback += new TimeAnimation.AnimationUpdateDelegate(OnAnimationUpdateInternal);
+        timeAnimation.SetDirectionCallback += OnSetDirectionInternal;
+        timeAnimation.AnimationCompleteCallback += OnAnimationCompleteInternal;
+        timeAnimation.AnimationUpdateCallback += OnAnimationUpdateInternal;
         items = new CountdownItem[]
         {
           new CountdownItem(transform.Find("3")),
