@@ -23,8 +23,7 @@ public class CountdownItem {
     }
 
     public void SetAlpha(float value) {
-        float newValue = value;
-        newValue = TimeAnimation.GetNormalizedTimeInTimeSlice(value, 0.75f, 0.25f);
+        float newValue = TimeAnimation.GetNormalizedTimeInTimeSlice(value, 0.75f, 0.25f);
         canvasGroup.alpha = 1f - newValue;
         newValue = TimeAnimation.GetNormalizedTimeInTimeSlice(value, 0f, 0.75f);
         newValue = Zalrarix.Mathf.EaseInAlpha(newValue);
