@@ -27,10 +27,10 @@ public class CountdownItem {
         canvasGroup.alpha = 1f - newValue;
         newValue = TimeAnimation.GetNormalizedTimeInTimeSlice(value, 0f, 0.75f);
         newValue = Zalrarix.Mathf.EaseInAlpha(newValue);
-        float num = newValue * 200f;
-        transform.localPosition = Vector3.up * num;
-        t1.localPosition = -Vector3.up * (num * 0.3f); 
-        t2.localPosition = -Vector3.up * (num * 0.5f); 
+        float rise = newValue * 200f;
+        transform.localPosition = Vector3.up * rise;
+        t1.localPosition = -Vector3.up * (rise * 0.3f); 
+        t2.localPosition = -Vector3.up * (rise * 0.5f); 
     }
 }
 }
