@@ -131,9 +131,9 @@ namespace TALLELOR.Scenes.Category
 			transition.Open(false);
         }
 
-		void OnBtnItemClicked(string cat)
+		void OnBtnItemClicked(string partNumber)
         {
-			TALLELOR.Scenes.Part.Scene.partNumber						= cat;
+			TALLELOR.Scenes.Part.Scene.partNumber						= partNumber;
 			targetScene												= "TALLELOR.Scenes.Part";
 			transition.Open(false);
         }
