@@ -105,10 +105,10 @@ namespace TALLELOR.Popups.HeadsUpDisplay
       float t                 = menuAnimation.GetNormalizedTime();
 
       //Animate the lines inwards
-      float x                 = TimeAnimation.GetNormalizedTimeInTimeSlice(t, 0, 0.25f);
+      float inward            = TimeAnimation.GetNormalizedTimeInTimeSlice(t, 0, 0.25f);
 
       //Rotate the line positions
-      float y                 = TimeAnimation.GetNormalizedTimeInTimeSlice(t, 0.25f, 0.5f);
+      float rotation          = TimeAnimation.GetNormalizedTimeInTimeSlice(t, 0.25f, 0.5f);
 
       Vector3 toRot0          = new Vector3(0, 0, 45);
 
@@ -118,12 +118,12 @@ namespace TALLELOR.Popups.HeadsUpDisplay
 
 
 
-      menuLines[0].localPosition      = Vector3.Lerp(menuLineInitialLocalPositions[0], endLocalPosition, x);
-      menuLines[1].localPosition      = Vector3.Lerp(menuLineInitialLocalPositions[1], endLocalPosition, x);
-      menuLines[2].localPosition      = Vector3.Lerp(menuLineInitialLocalPositions[2], endLocalPosition, x);
-      menuLines[0].localEulerAngles   = Vector3.Lerp(Vector3.zero, toRot0, y);
-      menuLines[1].localEulerAngles   = Vector3.Lerp(Vector3.zero, toRot1, y);
-      menuLines[2].localEulerAngles   = Vector3.Lerp(Vector3.zero, toRot2, y);
+      menuLines[0].localPosition      = Vector3.Lerp(menuLineInitialLocalPositions[0], endLocalPosition, inward);
+      menuLines[1].localPosition      = Vector3.Lerp(menuLineInitialLocalPositions[1], endLocalPosition, inward);
+      menuLines[2].localPosition      = Vector3.Lerp(menuLineInitialLocalPositions[2], endLocalPosition, inward);
+      menuLines[0].localEulerAngles   = Vector3.Lerp(Vector3.zero, toRot0, rotation);
+      menuLines[1].localEulerAngles   = Vector3.Lerp(Vector3.zero, toRot1, rotation);
+      menuLines[2].localEulerAngles   = Vector3.Lerp(Vector3.zero, toRot2, rotation);
     }
     private void MenuAnimationComplete()
     {
