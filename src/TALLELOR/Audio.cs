@@ -152,8 +152,8 @@ namespace TALLELOR
             }
 
             timeAnimation = gameObject.AddComponent<TimeAnimation>();
-            timeAnimation.AnimationUpdateCallback += new TimeAnimation.AnimationUpdateDelegate(OnAnimationUpdate);
-            timeAnimation.AnimationCompleteCallback += new TimeAnimation.AnimationCompleteDelegate(OnAnimationComplete);
+            timeAnimation.AnimationUpdateCallback += OnAnimationUpdate;
+            timeAnimation.AnimationCompleteCallback += OnAnimationComplete;
             timeAnimation.bUseUnscaledDeltaTime = true;
             // Moves the animation to its silent end at once, so music starts at zero volume.
             timeAnimation.SetDirection(-1, true);
@@ -174,7 +174,7 @@ namespace TALLELOR
             if(localPath == preloadClipPath)
             {
                 timeAnimation.SetDirection(-1, false);
-                StartCoroutine(WiatForClipOrAnimationSwapPreloaded());
+                StartCoroutine(WaitForClipOrAnimationSwapPreloaded());
                 return;
             }
 
@@ -273,7 +273,7 @@ namespace TALLELOR
             preloadClip = loader.clip;
         }
         
-        IEnumerator WiatForClipOrAnimationSwapPreloaded()
+        IEnumerator WaitForClipOrAnimationSwapPreloaded()
         {
             // Waits until no load is pending and the source has stopped, which normally means the
             // fade out has completed.

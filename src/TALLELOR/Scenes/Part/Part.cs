@@ -125,9 +125,9 @@ namespace TALLELOR
 
                         rotator.Init();
 
-                        cameraData = partData["CameraData"];
+                        cameraData = partData[strCameraData];
 
-                        state = 3;
+                        state = State.INFO;
                         StateChangedInt();
                         modelTransform.localPosition = endTransitionPos;
                     }
@@ -148,15 +148,15 @@ namespace TALLELOR
                 private void OnClickBtnPart(ClickablePart part)
                 {
                     if (explosionPart.gameObject.activeSelf &&
-                            state == 1 &&
+                            state == State.PARTS &&
                             transitionModel.timeAnimation.IsAnimating() == false &&
                             explosionPart.timeAnimation.IsAnimating() == false)
                     {
                         if (lastClickedPart != null)
-                            lastClickedPart.SetSlected(false);
+                            lastClickedPart.SetSelected(false);
 
                         lastClickedPart = part;
-                        lastClickedPart.SetSlected(true);
+                        lastClickedPart.SetSelected(true);
 
                         if (PartClicked != null)
                             PartClicked(part.gameObject.name);
@@ -172,7 +172,7 @@ namespace TALLELOR
                     if (xrayAnimation == null || transitionModel == null)
                         return;
 
-                    if (state == 3)
+                    if (state == State.INFO)
                         return;
 
                     if (explosionPart.gameObject.activeSelf && explosionPart.timeAnimation.GetDirection() == 1)
@@ -189,7 +189,7 @@ namespace TALLELOR
                         transitionModel.SetDirection(-1, false);
                     }
 
-                    state = 3;
+                    state = State.INFO;
                     StateChangedInt();
                 }
 
@@ -198,7 +198,7 @@ namespace TALLELOR
                     if (xrayAnimation == null || transitionModel == null)
                         return;
 
-                    if (state == 0)
+                    if (state == State.IDLE)
                         return;
 
                     if (explosionPart.gameObject.activeSelf && explosionPart.timeAnimation.GetDirection() == 1)
@@ -215,7 +215,7 @@ namespace TALLELOR
                         transitionModel.SetDirection(-1, false);
                     }
 
-                    state = 0;
+                    state = State.IDLE;
                     StateChangedInt();
                 }
 
@@ -224,7 +224,7 @@ namespace TALLELOR
                     if (xrayAnimation == null || transitionModel == null)
                         return;
 
-                    if (state == 1)
+                    if (state == State.PARTS)
                         return;
 
                     if (xrayAnimation.gameObject.activeSelf)
@@ -241,7 +241,7 @@ namespace TALLELOR
                         SetExplodeDirection(1, false, 1f);
                     }
 
-                    state = 1;
+                    state = State.PARTS;
                     StateChangedInt();
                 }
 
@@ -250,7 +250,7 @@ namespace TALLELOR
                     if (xrayAnimation == null || transitionModel == null)
                         return;
 
-                    if (state == 2)
+                    if (state == State.FLOW)
                         return;
 
                     if(explosionPart.gameObject.activeSelf && explosionPart.timeAnimation.GetDirection() == 1)
@@ -263,7 +263,7 @@ namespace TALLELOR
                         xrayAnimation.Stop(strFunction);
                     }
 
-                    state = 2;
+                    state = State.FLOW;
                     StateChangedInt();
                 }
 
@@ -272,7 +272,7 @@ namespace TALLELOR
                     if (xrayAnimation == null || transitionModel == null)
                         return;
 
-                    if (state == 0 || state == 3)
+                    if (state == State.IDLE || state == State.INFO)
                     {
                         if (transitionModel.timeAnimation.GetDirection() == 1)
                         {
@@ -284,7 +284,7 @@ namespace TALLELOR
                         }
                     }
 
-                    if (state == 1)
+                    if (state == State.PARTS)
                     {
                         if (transitionModel.timeAnimation.GetDirection() == 1)
                         {
@@ -299,7 +299,7 @@ namespace TALLELOR
                         }
                     }
 
-                    if (state == 2)
+                    if (state == State.FLOW)
                     {
                         if (transitionModel.timeAnimation.GetDirection() == 1)
                         {
@@ -335,34 +335,32 @@ namespace TALLELOR
 
                 protected virtual void StateChangedInt()
                 {
-                    JSONNode state = null;
+                    JSONNode stateCameraData = null;
 
-                    if (this.state == 0)
-                        state = cameraData["Home"];
-                    if (this.state == 1)
-                        state = cameraData["Explode"];
-                    if (this.state == 2)
-                        state = cameraData["Xray"];
-                    if (this.state == 3)
-                        state = cameraData["Info"];
+                    if (this.state == State.IDLE)
+                        stateCameraData = cameraData["Home"];
+                    if (this.state == State.PARTS)
+                        stateCameraData = cameraData["Explode"];
+                    if (this.state == State.FLOW)
+                        stateCameraData = cameraData["Xray"];
+                    if (this.state == State.INFO)
+                        stateCameraData = cameraData["Info"];
 
-                    if(state != null)
+                    if(stateCameraData != null)
                     {
-                        rotator.minZoom = state["ZoomMin"].AsFloat;
-                        rotator.maxZoom = state["ZoomMax"].AsFloat;
+                        rotator.minZoom = stateCameraData["ZoomMin"].AsFloat;
+                        rotator.maxZoom = stateCameraData["ZoomMax"].AsFloat;
 
-                        Vector3 pos = new Vector3(state["Position"]["x"].AsFloat, state["Position"]["y"].AsFloat, state["Position"]["z"].AsFloat);
-
-                        endTransitionPos = pos;
+                        endTransitionPos = new Vector3(stateCameraData["Position"]["x"].AsFloat, stateCameraData["Position"]["y"].AsFloat, stateCameraData["Position"]["z"].AsFloat);
                     }                    
 
                     if (lastClickedPart != null)
                     {
-                        lastClickedPart.SetSlected(false);
+                        lastClickedPart.SetSelected(false);
                         lastClickedPart = null;
                     }
 
-                    rotator.bRotateAroundAxisY = this.state == 3 ? false : true;
+                    rotator.bRotateAroundAxisY = this.state != State.INFO;
 
                     if (StateChanged != null)
                         StateChanged();
@@ -384,7 +382,7 @@ namespace TALLELOR
                     return null;
                 }
 
-                Vector3 bc = Vector3.zero;
+                Vector3 boundsCenter = Vector3.zero;
 
                 protected virtual void Update()
                 {
@@ -401,7 +399,7 @@ namespace TALLELOR
                         }
                         else
                         {
-                            bc = lastClickedPart.GetBoundsCenter();
+                            boundsCenter = lastClickedPart.GetBoundsCenter();
 
                             Vector3 point = rotator.transform.InverseTransformPoint(lastClickedPart.GetBoundsCenter());
                             Vector3 orig = modelTransform.localPosition;
@@ -415,7 +413,7 @@ namespace TALLELOR
                             modelTransform.localPosition = Vector3.Lerp(modelTransform.localPosition, pos, Time.deltaTime * 3);
                         }
 
-                        if (state == 3)
+                        if (state == State.INFO)
                             rotator.transform.localRotation = Quaternion.Lerp(rotator.transform.localRotation, Quaternion.identity, Time.deltaTime * 3);
                     }
                 }
